@@ -1,6 +1,7 @@
 using Aspose.Words;
 using System;
 using System.IO;
+using a;
 
 namespace Esedb.Mailbox
 {

@@ -18,7 +18,7 @@ namespace Esedb.Mailbox
         /// rows. A null header leaves everything untouched. Otherwise messageInfo is always set,
         /// even when no row is found.
         /// </summary>
-        public void PopulateMessageFromDatabase(MailBoxMessageHeader header, MailboxFolder folder, Mailbox mailbox)
+        public void PopulateMessageFromDatabase(MailBoxMessageHeader header, MailboxFolder folder, vsplclsapi.Mailbox mailbox)
         {
             string htmlBody = null;
             string rtfBody = null;
@@ -100,14 +100,14 @@ namespace Esedb.Mailbox
                 // The table is looked up in one of two ways, depending on bq(). One joins the
                 // prefix and the folder table name into a single name; the other passes them
                 // separately. When header is non-null, folder must be non-null.
-                if (this.bq() == a.ConversionHelpers.fp())
+                if (this.LogDirectory == a.ConversionHelpers.fp())
                 {
                     sql = (a.ConversionHelpers.pm() + folder.table_name);
-                    ett = FindOrOpenTable(sql, a.ConversionHelpers.fi());
+                    ett = GetTableInfo(sql, a.ConversionHelpers.fi());
                 }
                 else
                 {
-                    ett = FindOrOpenTable(a.ConversionHelpers.pm(), folder.table_name);
+                    ett = GetTableInfo(a.ConversionHelpers.pm(), folder.table_name);
                 }
 
                 // If no table is found, nothing is read. messageObj is still attached to the
@@ -137,7 +137,7 @@ namespace Esedb.Mailbox
                         // Only rows for this message's header id are read. The export below writes
                         // the same rows to a file even when the read returns null.
                         Esedb_Data_Rows edr = ReadTableRows(sql, lsttci, true, a.ConversionHelpers.pn(), header.message_header_id);
-                        ExportTableToFile(this.bx(), this.ca(), sql, a.ConversionHelpers.po(), header.message_header_id, a.ConversionHelpers.pn());
+                        ExportTableToFile(this.Session, this.DatabaseId, sql, a.ConversionHelpers.po(), header.message_header_id, a.ConversionHelpers.pn());
                         if (edr != null)
                         {
                             // Values below are taken from this row set through AddDistinct, one
@@ -149,10 +149,10 @@ namespace Esedb.Mailbox
                                 // that value is taken as the full message text and parsed in the
                                 // else branch. Otherwise recipients are rebuilt from up to three
                                 // fallback columns.
-                                string ss = AddDistinct(a.ConversionHelpers.kb(), hts);
+                                string ss = GetRowValue(a.ConversionHelpers.kb(), hts);
                                 if (string.IsNullOrEmpty(ss))
                                 {
-                                    ss = AddDistinct(a.ConversionHelpers.kc(), hts);
+                                    ss = GetRowValue(a.ConversionHelpers.kc(), hts);
                                     if (!string.IsNullOrEmpty(ss))
                                     {
                                         // Recipient columns hold hex text, which is decoded to
@@ -216,7 +216,7 @@ namespace Esedb.Mailbox
                                     // never consulted, so column order sets which source wins.
                                     if (lstTo.Count == 0)
                                     {
-                                        ss = AddDistinct(a.ConversionHelpers.km(), hts);
+                                        ss = GetRowValue(a.ConversionHelpers.km(), hts);
                                         if (!string.IsNullOrEmpty(ss))
                                         {
                                             ss = HexToUtf8(ss);
@@ -264,7 +264,7 @@ namespace Esedb.Mailbox
                                     // but yields no matches counts as empty here.
                                     if (lstTo.Count == 0)
                                     {
-                                        ss = AddDistinct(a.ConversionHelpers.kn(), hts);
+                                        ss = GetRowValue(a.ConversionHelpers.kn(), hts);
                                         if (!string.IsNullOrEmpty(ss))
                                         {
                                             ss = HexToUtf8(ss);
@@ -317,16 +317,16 @@ namespace Esedb.Mailbox
 
                                     // The directory is created on first use, so the temp file can
                                     // be written even on a fresh run.
-                                    if (!System.IO.Directory.Exists(this.cf()))
+                                    if (!System.IO.Directory.Exists(this.TempDirectory))
                                     {
-                                        System.IO.Directory.CreateDirectory(this.cf());
+                                        System.IO.Directory.CreateDirectory(this.TempDirectory);
                                     }
                                     // The file name does not depend on the message, so every call
                                     // deletes and rewrites the same file. A header's
                                     // message_emlPath therefore shows the content of the most
                                     // recently loaded message only until the next message is
                                     // loaded.
-                                    string tmepFile = this.cf() + a.ConversionHelpers.kp();
+                                    string tmepFile = this.TempDirectory + a.ConversionHelpers.kp();
 
                                     if (System.IO.File.Exists(tmepFile))
                                     {
@@ -356,9 +356,9 @@ namespace Esedb.Mailbox
                                 // All three bodies are first stored in their raw column form. Only
                                 // the first non-empty one, in the order HTML, RTF, text, is then
                                 // decoded; the other two stay raw.
-                                messageObj.html_body = htmlBody = AddDistinct(a.ConversionHelpers.kq(), hts);
-                                messageObj.rtf_body = rtfBody = AddDistinct(a.ConversionHelpers.kr(), hts);
-                                messageObj.txt_body = textBody = AddDistinct(a.ConversionHelpers.ks(), hts);
+                                messageObj.html_body = htmlBody = GetRowValue(a.ConversionHelpers.kq(), hts);
+                                messageObj.rtf_body = rtfBody = GetRowValue(a.ConversionHelpers.kr(), hts);
+                                messageObj.txt_body = textBody = GetRowValue(a.ConversionHelpers.ks(), hts);
                                 if (!string.IsNullOrEmpty(htmlBody))
                                 {
                                     // Only HTML goes through hex decoding. The RTF and text bodies
@@ -384,7 +384,7 @@ namespace Esedb.Mailbox
                                 // Attachment ids are taken only when the message object has no
                                 // attachment list yet. The replacements that follow bring the
                                 // separators to plain commas before the split.
-                                attachmentIds = AddDistinct(a.ConversionHelpers.kt(), hts);
+                                attachmentIds = GetRowValue(a.ConversionHelpers.kt(), hts);
                                 if (!string.IsNullOrEmpty(attachmentIds) && messageObj.message_attachments == null)
                                 {
                                     attachmentIds = attachmentIds.Replace(a.ConversionHelpers.ku(), a.ConversionHelpers.kv());
@@ -418,118 +418,118 @@ namespace Esedb.Mailbox
                                 if (header.message_type.ToLower() == a.ConversionHelpers.jy())
                                 {
                                     clsAppointment cc = new clsAppointment();
-                                    cc.appointment_timezone = timeZone = AddDistinct(a.ConversionHelpers.kz(), hts);
+                                    cc.appointment_timezone = timeZone = GetRowValue(a.ConversionHelpers.kz(), hts);
                                     if (string.IsNullOrEmpty(timeZone))
-                                        cc.appointment_timezone = timeZone = AddDistinct(a.ConversionHelpers.la(), hts);
+                                        cc.appointment_timezone = timeZone = GetRowValue(a.ConversionHelpers.la(), hts);
                                     if (string.IsNullOrEmpty(timeZone))
-                                        cc.appointment_timezone = timeZone = AddDistinct(a.ConversionHelpers.lb(), hts);
+                                        cc.appointment_timezone = timeZone = GetRowValue(a.ConversionHelpers.lb(), hts);
                                     if (string.IsNullOrEmpty(timeZone))
-                                        cc.appointment_timezone = timeZone = AddDistinct(a.ConversionHelpers.lc(), hts);
+                                        cc.appointment_timezone = timeZone = GetRowValue(a.ConversionHelpers.lc(), hts);
                                     if (string.IsNullOrEmpty(timeZone))
-                                        cc.appointment_timezone = timeZone = AddDistinct(a.ConversionHelpers.ld(), hts);
-                                    cc.appointment_location = location = AddDistinct(a.ConversionHelpers.le(), hts);
+                                        cc.appointment_timezone = timeZone = GetRowValue(a.ConversionHelpers.ld(), hts);
+                                    cc.appointment_location = location = GetRowValue(a.ConversionHelpers.le(), hts);
                                     if (string.IsNullOrEmpty(location))
-                                        cc.appointment_location = location = AddDistinct(a.ConversionHelpers.lf(), hts);
+                                        cc.appointment_location = location = GetRowValue(a.ConversionHelpers.lf(), hts);
                                     if (string.IsNullOrEmpty(location))
-                                        cc.appointment_location = location = AddDistinct(a.ConversionHelpers.lg(), hts);
+                                        cc.appointment_location = location = GetRowValue(a.ConversionHelpers.lg(), hts);
                                     if (string.IsNullOrEmpty(location))
-                                        cc.appointment_location = location = AddDistinct(a.ConversionHelpers.lh(), hts);
-                                    cc.appointment_subject = appointmentSubject = AddDistinct(a.ConversionHelpers.li(), hts);
-                                    cc.appointment_showas = showAs = AddDistinct(a.ConversionHelpers.lj(), hts);
+                                        cc.appointment_location = location = GetRowValue(a.ConversionHelpers.lh(), hts);
+                                    cc.appointment_subject = appointmentSubject = GetRowValue(a.ConversionHelpers.li(), hts);
+                                    cc.appointment_showas = showAs = GetRowValue(a.ConversionHelpers.lj(), hts);
                                     if (string.IsNullOrEmpty(showAs))
-                                        cc.appointment_showas = showAs = AddDistinct(a.ConversionHelpers.lk(), hts);
+                                        cc.appointment_showas = showAs = GetRowValue(a.ConversionHelpers.lk(), hts);
                                     if (string.IsNullOrEmpty(showAs))
-                                        cc.appointment_showas = showAs = AddDistinct(a.ConversionHelpers.ll(), hts);
+                                        cc.appointment_showas = showAs = GetRowValue(a.ConversionHelpers.ll(), hts);
                                     // The emptiness test comes after FormatFileTime. A raw value
                                     // that formats to an empty result moves on to the next column,
                                     // the same as a missing one.
-                                    cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lm(), hts);
+                                    cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lm(), hts);
                                     cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lo(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lo(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lp(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lp(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lq(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lq(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lr(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lr(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.ls(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.ls(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lt(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lt(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lu(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lu(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lv(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lv(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(startTime))
                                     {
-                                        cc.appointment_start = startTime = AddDistinct(a.ConversionHelpers.lw(), hts);
+                                        cc.appointment_start = startTime = GetRowValue(a.ConversionHelpers.lw(), hts);
                                         cc.appointment_start = startTime = FormatFileTime(startTime, a.ConversionHelpers.ln());
                                     }
-                                    cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.lx(), hts);
+                                    cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.lx(), hts);
                                     cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.ly(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.ly(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.lz(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.lz(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.ma(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.ma(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.mb(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.mb(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.mc(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.mc(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.md(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.md(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.me(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.me(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(endTime))
                                     {
-                                        cc.appointment_end = endTime = AddDistinct(a.ConversionHelpers.mf(), hts);
+                                        cc.appointment_end = endTime = GetRowValue(a.ConversionHelpers.mf(), hts);
                                         cc.appointment_end = endTime = FormatFileTime(endTime, a.ConversionHelpers.ln());
                                     }
                                     // The appointment subject falls back to the message subject
@@ -549,94 +549,94 @@ namespace Esedb.Mailbox
                                     // stored columns are read only when the header has no sender.
                                     cc.task_owner = header.message_from;
                                     if (string.IsNullOrEmpty(cc.task_owner))
-                                        cc.task_owner = AddDistinct(a.ConversionHelpers.mg(), hts);
+                                        cc.task_owner = GetRowValue(a.ConversionHelpers.mg(), hts);
                                     if (string.IsNullOrEmpty(cc.task_owner))
-                                        cc.task_owner = AddDistinct(a.ConversionHelpers.mh(), hts);
+                                        cc.task_owner = GetRowValue(a.ConversionHelpers.mh(), hts);
                                     if (string.IsNullOrEmpty(cc.task_owner))
-                                        cc.task_owner = AddDistinct(a.ConversionHelpers.pp(), hts);
-                                    cc.task_category = AddDistinct(a.ConversionHelpers.mi(), hts);
-                                    cc.task_start = AddDistinct(a.ConversionHelpers.mj(), hts);
+                                        cc.task_owner = GetRowValue(a.ConversionHelpers.pp(), hts);
+                                    cc.task_category = GetRowValue(a.ConversionHelpers.mi(), hts);
+                                    cc.task_start = GetRowValue(a.ConversionHelpers.mj(), hts);
                                     cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     if (string.IsNullOrEmpty(cc.task_start))
                                     {
-                                        cc.task_start = AddDistinct(a.ConversionHelpers.mk(), hts);
+                                        cc.task_start = GetRowValue(a.ConversionHelpers.mk(), hts);
                                         cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_start))
                                     {
-                                        cc.task_start = AddDistinct(a.ConversionHelpers.ml(), hts);
+                                        cc.task_start = GetRowValue(a.ConversionHelpers.ml(), hts);
                                         cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_start))
                                     {
-                                        cc.task_start = AddDistinct(a.ConversionHelpers.mm(), hts);
+                                        cc.task_start = GetRowValue(a.ConversionHelpers.mm(), hts);
                                         cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_start))
                                     {
-                                        cc.task_start = AddDistinct(a.ConversionHelpers.pq(), hts);
+                                        cc.task_start = GetRowValue(a.ConversionHelpers.pq(), hts);
                                         cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_start))
                                     {
-                                        cc.task_start = AddDistinct(a.ConversionHelpers.pr(), hts);
+                                        cc.task_start = GetRowValue(a.ConversionHelpers.pr(), hts);
                                         cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_start))
                                     {
-                                        cc.task_start = AddDistinct(a.ConversionHelpers.ps(), hts);
+                                        cc.task_start = GetRowValue(a.ConversionHelpers.ps(), hts);
                                         cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_start))
                                     {
-                                        cc.task_start = AddDistinct(a.ConversionHelpers.pt(), hts);
+                                        cc.task_start = GetRowValue(a.ConversionHelpers.pt(), hts);
                                         cc.task_start = FormatFileTime(cc.task_start, a.ConversionHelpers.ln());
                                     }
                                     // The due date starts with the same column that the
                                     // appointment end falls back to first.
-                                    cc.task_due = AddDistinct(a.ConversionHelpers.ly(), hts);
+                                    cc.task_due = GetRowValue(a.ConversionHelpers.ly(), hts);
                                     cc.task_due = FormatFileTime(cc.task_due, a.ConversionHelpers.ln());
                                     if (string.IsNullOrEmpty(cc.task_due))
                                     {
-                                        cc.task_due = AddDistinct(a.ConversionHelpers.mn(), hts);
+                                        cc.task_due = GetRowValue(a.ConversionHelpers.mn(), hts);
                                         cc.task_due = FormatFileTime(cc.task_due, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_due))
                                     {
-                                        cc.task_due = AddDistinct(a.ConversionHelpers.pu(), hts);
+                                        cc.task_due = GetRowValue(a.ConversionHelpers.pu(), hts);
                                         cc.task_due = FormatFileTime(cc.task_due, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_due))
                                     {
-                                        cc.task_due = AddDistinct(a.ConversionHelpers.pv(), hts);
+                                        cc.task_due = GetRowValue(a.ConversionHelpers.pv(), hts);
                                         cc.task_due = FormatFileTime(cc.task_due, a.ConversionHelpers.ln());
                                     }
                                     if (string.IsNullOrEmpty(cc.task_due))
                                     {
-                                        cc.task_due = AddDistinct(a.ConversionHelpers.pw(), hts);
+                                        cc.task_due = GetRowValue(a.ConversionHelpers.pw(), hts);
                                         cc.task_due = FormatFileTime(cc.task_due, a.ConversionHelpers.ln());
                                     }
                                     // The reminder has a single column with no fallback. It is
                                     // still passed through FormatFileTime.
-                                    cc.task_reminder = AddDistinct(a.ConversionHelpers.lt(), hts);
+                                    cc.task_reminder = GetRowValue(a.ConversionHelpers.lt(), hts);
                                     cc.task_reminder = FormatFileTime(cc.task_reminder, a.ConversionHelpers.ln());
                                     // The subject order is the stored column, then the message
                                     // subject, then px, and last a value built from two columns.
-                                    cc.task_subject = AddDistinct(a.ConversionHelpers.li(), hts);
+                                    cc.task_subject = GetRowValue(a.ConversionHelpers.li(), hts);
                                     if (string.IsNullOrEmpty(cc.task_subject))
                                     {
                                         cc.task_subject = header.message_subject;
                                     }
                                     if (string.IsNullOrEmpty(cc.task_subject))
                                     {
-                                        cc.task_subject = AddDistinct(a.ConversionHelpers.px(), hts);
+                                        cc.task_subject = GetRowValue(a.ConversionHelpers.px(), hts);
                                     }
                                     if (string.IsNullOrEmpty(cc.task_subject))
                                     {
                                         // String concatenation treats a null part as empty, so
                                         // this result is never null, even when both columns are
                                         // missing.
-                                        cc.task_subject = AddDistinct(a.ConversionHelpers.py(), hts) + a.ConversionHelpers.pz() + AddDistinct(a.ConversionHelpers.qa(), hts);
+                                        cc.task_subject = GetRowValue(a.ConversionHelpers.py(), hts) + a.ConversionHelpers.pz() + GetRowValue(a.ConversionHelpers.qa(), hts);
                                     }
                                     messageObj.task = cc;
                                 }
@@ -645,138 +645,138 @@ namespace Esedb.Mailbox
                                     clsContact cc = new clsContact();
                                     // Each contact field below takes the first non-empty value
                                     // from its columns, in the order written.
-                                    cc.fullname = fullName = AddDistinct(a.ConversionHelpers.mo(), hts);
+                                    cc.fullname = fullName = GetRowValue(a.ConversionHelpers.mo(), hts);
                                     if (string.IsNullOrEmpty(fullName))
-                                        cc.fullname = fullName = AddDistinct(a.ConversionHelpers.mp(), hts);
-                                    cc.subject = contactSubject = AddDistinct(a.ConversionHelpers.li(), hts);
-                                    cc.display_as = displayAs = AddDistinct(a.ConversionHelpers.mq(), hts);
+                                        cc.fullname = fullName = GetRowValue(a.ConversionHelpers.mp(), hts);
+                                    cc.subject = contactSubject = GetRowValue(a.ConversionHelpers.li(), hts);
+                                    cc.display_as = displayAs = GetRowValue(a.ConversionHelpers.mq(), hts);
                                     if (string.IsNullOrEmpty(displayAs))
-                                        cc.display_as = displayAs = AddDistinct(a.ConversionHelpers.mr(), hts);
+                                        cc.display_as = displayAs = GetRowValue(a.ConversionHelpers.mr(), hts);
                                     if (string.IsNullOrEmpty(displayAs))
-                                        cc.display_as = displayAs = AddDistinct(a.ConversionHelpers.ms(), hts);
+                                        cc.display_as = displayAs = GetRowValue(a.ConversionHelpers.ms(), hts);
                                     if (string.IsNullOrEmpty(displayAs))
-                                        cc.display_as = displayAs = AddDistinct(a.ConversionHelpers.nw(), hts);
-                                    cc.file_as1 = fileAs1 = AddDistinct(a.ConversionHelpers.mu(), hts);
+                                        cc.display_as = displayAs = GetRowValue(a.ConversionHelpers.nw(), hts);
+                                    cc.file_as1 = fileAs1 = GetRowValue(a.ConversionHelpers.mu(), hts);
                                     // file_as2 is filled only when file_as1 is empty, so at most
                                     // one of them comes from this step.
                                     if (string.IsNullOrEmpty(fileAs1))
                                     {
-                                        cc.file_as2 = fileAs2 = AddDistinct(a.ConversionHelpers.li(), hts);
+                                        cc.file_as2 = fileAs2 = GetRowValue(a.ConversionHelpers.li(), hts);
                                     }
-                                    cc.email1 = email1 = AddDistinct(a.ConversionHelpers.mv(), hts);
+                                    cc.email1 = email1 = GetRowValue(a.ConversionHelpers.mv(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.mw(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.mw(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.mx(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.mx(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.my(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.my(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.mz(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.mz(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.na(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.na(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.nb(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.nb(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.mw(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.mw(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.my(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.my(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.nc(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.nc(), hts);
                                     if (string.IsNullOrEmpty(email1))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.qb(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.qb(), hts);
                                     if (string.IsNullOrEmpty(displayAs))
-                                        cc.email1 = email1 = AddDistinct(a.ConversionHelpers.mt(), hts);
-                                    cc.email2 = email2 = AddDistinct(a.ConversionHelpers.mv(), hts);
+                                        cc.email1 = email1 = GetRowValue(a.ConversionHelpers.mt(), hts);
+                                    cc.email2 = email2 = GetRowValue(a.ConversionHelpers.mv(), hts);
                                     if (string.IsNullOrEmpty(email2))
-                                        cc.email2 = email2 = AddDistinct(a.ConversionHelpers.nd(), hts);
+                                        cc.email2 = email2 = GetRowValue(a.ConversionHelpers.nd(), hts);
                                     if (string.IsNullOrEmpty(email2))
-                                        cc.email2 = email2 = AddDistinct(a.ConversionHelpers.mh(), hts);
+                                        cc.email2 = email2 = GetRowValue(a.ConversionHelpers.mh(), hts);
                                     if (string.IsNullOrEmpty(email2))
-                                        cc.email2 = email2 = AddDistinct(a.ConversionHelpers.ne(), hts);
+                                        cc.email2 = email2 = GetRowValue(a.ConversionHelpers.ne(), hts);
                                     if (string.IsNullOrEmpty(email2))
-                                        cc.email2 = email2 = AddDistinct(a.ConversionHelpers.nf(), hts);
+                                        cc.email2 = email2 = GetRowValue(a.ConversionHelpers.nf(), hts);
                                     if (string.IsNullOrEmpty(email2))
-                                        cc.email2 = email2 = AddDistinct(a.ConversionHelpers.nb(), hts);
+                                        cc.email2 = email2 = GetRowValue(a.ConversionHelpers.nb(), hts);
                                     if (string.IsNullOrEmpty(email2))
-                                        cc.email2 = email2 = AddDistinct(a.ConversionHelpers.na(), hts);
+                                        cc.email2 = email2 = GetRowValue(a.ConversionHelpers.na(), hts);
                                     if (string.IsNullOrEmpty(email2))
-                                        cc.email2 = email2 = AddDistinct(a.ConversionHelpers.ng(), hts);
-                                    cc.email3 = email3 = AddDistinct(a.ConversionHelpers.nh(), hts);
+                                        cc.email2 = email2 = GetRowValue(a.ConversionHelpers.ng(), hts);
+                                    cc.email3 = email3 = GetRowValue(a.ConversionHelpers.nh(), hts);
                                     // Birthday and anniversary are formatted only when present. An
                                     // empty value is kept as it came from the row.
-                                    cc.birthday = AddDistinct(a.ConversionHelpers.ni(), hts);
+                                    cc.birthday = GetRowValue(a.ConversionHelpers.ni(), hts);
                                     if (!string.IsNullOrEmpty(cc.birthday))
                                         cc.birthday = FormatFileTime(cc.birthday, a.ConversionHelpers.ln());
-                                    cc.anniversary = AddDistinct(a.ConversionHelpers.nj(), hts);
+                                    cc.anniversary = GetRowValue(a.ConversionHelpers.nj(), hts);
                                     if (!string.IsNullOrEmpty(cc.anniversary))
                                         cc.anniversary = FormatFileTime(cc.anniversary, a.ConversionHelpers.ln());
-                                    cc.display_as2 = displayAs2 = AddDistinct(a.ConversionHelpers.nk(), hts);
+                                    cc.display_as2 = displayAs2 = GetRowValue(a.ConversionHelpers.nk(), hts);
                                     if (string.IsNullOrEmpty(displayAs2))
-                                        cc.display_as2 = displayAs2 = AddDistinct(a.ConversionHelpers.nl(), hts);
+                                        cc.display_as2 = displayAs2 = GetRowValue(a.ConversionHelpers.nl(), hts);
                                     if (string.IsNullOrEmpty(displayAs2))
-                                        cc.display_as2 = displayAs2 = AddDistinct(a.ConversionHelpers.nm(), hts);
-                                    cc.email3 = email3 = AddDistinct(a.ConversionHelpers.nn(), hts);
-                                    cc.displayas3 = displayAs3 = AddDistinct(a.ConversionHelpers.no(), hts);
-                                    cc.state = state = AddDistinct(a.ConversionHelpers.np(), hts);
-                                    cc.city = city = AddDistinct(a.ConversionHelpers.nq(), hts);
-                                    cc.country = country = AddDistinct(a.ConversionHelpers.nr(), hts);
-                                    cc.job_title = jobTitle = AddDistinct(a.ConversionHelpers.ns(), hts);
-                                    cc.mobile_no = mobileNo = AddDistinct(a.ConversionHelpers.nt(), hts);
+                                        cc.display_as2 = displayAs2 = GetRowValue(a.ConversionHelpers.nm(), hts);
+                                    cc.email3 = email3 = GetRowValue(a.ConversionHelpers.nn(), hts);
+                                    cc.displayas3 = displayAs3 = GetRowValue(a.ConversionHelpers.no(), hts);
+                                    cc.state = state = GetRowValue(a.ConversionHelpers.np(), hts);
+                                    cc.city = city = GetRowValue(a.ConversionHelpers.nq(), hts);
+                                    cc.country = country = GetRowValue(a.ConversionHelpers.nr(), hts);
+                                    cc.job_title = jobTitle = GetRowValue(a.ConversionHelpers.ns(), hts);
+                                    cc.mobile_no = mobileNo = GetRowValue(a.ConversionHelpers.nt(), hts);
                                     if (string.IsNullOrEmpty(mobileNo))
-                                        cc.mobile_no = mobileNo = AddDistinct(a.ConversionHelpers.nt(), hts);
-                                    cc.home_address = homeAddress = AddDistinct(a.ConversionHelpers.nu(), hts);
+                                        cc.mobile_no = mobileNo = GetRowValue(a.ConversionHelpers.nt(), hts);
+                                    cc.home_address = homeAddress = GetRowValue(a.ConversionHelpers.nu(), hts);
                                     if (string.IsNullOrEmpty(homeAddress))
-                                        cc.home_address = homeAddress = AddDistinct(a.ConversionHelpers.nv(), hts);
+                                        cc.home_address = homeAddress = GetRowValue(a.ConversionHelpers.nv(), hts);
                                     if (string.IsNullOrEmpty(homeAddress))
-                                        cc.home_address = homeAddress = AddDistinct(a.ConversionHelpers.nw(), hts);
-                                    cc.home_address_street = homeStreet = AddDistinct(a.ConversionHelpers.nx(), hts);
+                                        cc.home_address = homeAddress = GetRowValue(a.ConversionHelpers.nw(), hts);
+                                    cc.home_address_street = homeStreet = GetRowValue(a.ConversionHelpers.nx(), hts);
                                     if (string.IsNullOrEmpty(homeStreet))
-                                        cc.home_address_street = homeStreet = AddDistinct(a.ConversionHelpers.ny(), hts);
-                                    cc.home_address_state = homeState = AddDistinct(a.ConversionHelpers.nz(), hts);
-                                    cc.home_address_city = homeCity = AddDistinct(a.ConversionHelpers.oa(), hts);
-                                    cc.home_address_postal_code = homePostalCode = AddDistinct(a.ConversionHelpers.ob(), hts);
-                                    cc.home_address_country = homeCountry = AddDistinct(a.ConversionHelpers.oc(), hts);
-                                    cc.home_phone = homePhone = AddDistinct(a.ConversionHelpers.od(), hts);
+                                        cc.home_address_street = homeStreet = GetRowValue(a.ConversionHelpers.ny(), hts);
+                                    cc.home_address_state = homeState = GetRowValue(a.ConversionHelpers.nz(), hts);
+                                    cc.home_address_city = homeCity = GetRowValue(a.ConversionHelpers.oa(), hts);
+                                    cc.home_address_postal_code = homePostalCode = GetRowValue(a.ConversionHelpers.ob(), hts);
+                                    cc.home_address_country = homeCountry = GetRowValue(a.ConversionHelpers.oc(), hts);
+                                    cc.home_phone = homePhone = GetRowValue(a.ConversionHelpers.od(), hts);
                                     if (string.IsNullOrEmpty(homePhone))
-                                        cc.home_phone = homePhone = AddDistinct(a.ConversionHelpers.oe(), hts);
-                                    cc.business_address = businessAddress = AddDistinct(a.ConversionHelpers.of(), hts);
-                                    cc.business_street = businessStreet = AddDistinct(a.ConversionHelpers.og(), hts);
-                                    cc.business_city = businessCity = AddDistinct(a.ConversionHelpers.oh(), hts);
+                                        cc.home_phone = homePhone = GetRowValue(a.ConversionHelpers.oe(), hts);
+                                    cc.business_address = businessAddress = GetRowValue(a.ConversionHelpers.of(), hts);
+                                    cc.business_street = businessStreet = GetRowValue(a.ConversionHelpers.og(), hts);
+                                    cc.business_city = businessCity = GetRowValue(a.ConversionHelpers.oh(), hts);
                                     if (string.IsNullOrEmpty(businessCity))
-                                        cc.business_city = businessCity = AddDistinct(a.ConversionHelpers.oi(), hts);
-                                    cc.business_state = businessState = AddDistinct(a.ConversionHelpers.oj(), hts);
+                                        cc.business_city = businessCity = GetRowValue(a.ConversionHelpers.oi(), hts);
+                                    cc.business_state = businessState = GetRowValue(a.ConversionHelpers.oj(), hts);
                                     if (string.IsNullOrEmpty(businessState))
-                                        cc.business_state = businessState = AddDistinct(a.ConversionHelpers.ok(), hts);
-                                    cc.business_postal_code = businessPostalCode = AddDistinct(a.ConversionHelpers.ol(), hts);
+                                        cc.business_state = businessState = GetRowValue(a.ConversionHelpers.ok(), hts);
+                                    cc.business_postal_code = businessPostalCode = GetRowValue(a.ConversionHelpers.ol(), hts);
                                     if (string.IsNullOrEmpty(businessPostalCode))
-                                        cc.business_postal_code = businessPostalCode = AddDistinct(a.ConversionHelpers.om(), hts);
-                                    cc.business_country = businessCountry = AddDistinct(a.ConversionHelpers.oo(), hts);
+                                        cc.business_postal_code = businessPostalCode = GetRowValue(a.ConversionHelpers.om(), hts);
+                                    cc.business_country = businessCountry = GetRowValue(a.ConversionHelpers.oo(), hts);
                                     if (string.IsNullOrEmpty(businessCountry))
-                                        cc.business_country = businessCountry = AddDistinct(a.ConversionHelpers.op(), hts);
-                                    cc.business_postal_code = businessPostalCode = AddDistinct(a.ConversionHelpers.oq(), hts);
-                                    cc.business_phone = businessPhone = AddDistinct(a.ConversionHelpers.os(), hts);
-                                    cc.business_phone2 = businessPhone2 = AddDistinct(a.ConversionHelpers.ot(), hts);
-                                    cc.business_fax_number = businessFax = AddDistinct(a.ConversionHelpers.ou(), hts);
-                                    cc.personal_homepage = personalHomepage = AddDistinct(a.ConversionHelpers.ov(), hts);
-                                    cc.business_homepage = businessHomepage = AddDistinct(a.ConversionHelpers.ow(), hts);
-                                    cc.company_name = companyName = AddDistinct(a.ConversionHelpers.ox(), hts);
-                                    cc.title_nick_name = titleNickName = AddDistinct(a.ConversionHelpers.oy(), hts);
-                                    cc.nickname = nickname = AddDistinct(a.ConversionHelpers.oz(), hts);
-                                    cc.initials = initials = AddDistinct(a.ConversionHelpers.pa(), hts);
-                                    cc.middle_name = middleName = AddDistinct(a.ConversionHelpers.pb(), hts);
-                                    cc.last_name = lastName = AddDistinct(a.ConversionHelpers.pc(), hts);
-                                    cc.first_name = firstName = AddDistinct(a.ConversionHelpers.pd(), hts);
-                                    cc.suffix = suffix = AddDistinct(a.ConversionHelpers.pe(), hts);
-                                    cc.categories = categories = AddDistinct(a.ConversionHelpers.mi(), hts);
-                                    cc.office_location = officeLocation = AddDistinct(a.ConversionHelpers.pf(), hts);
-                                    cc.department = department = AddDistinct(a.ConversionHelpers.pg(), hts);
-                                    cc.profession = profession = AddDistinct(a.ConversionHelpers.ph(), hts);
-                                    cc.otherphoneno = otherPhone = AddDistinct(a.ConversionHelpers.pi(), hts);
-                                    cc.otherfaxno = otherFax = AddDistinct(a.ConversionHelpers.pj(), hts);
+                                        cc.business_country = businessCountry = GetRowValue(a.ConversionHelpers.op(), hts);
+                                    cc.business_postal_code = businessPostalCode = GetRowValue(a.ConversionHelpers.oq(), hts);
+                                    cc.business_phone = businessPhone = GetRowValue(a.ConversionHelpers.os(), hts);
+                                    cc.business_phone2 = businessPhone2 = GetRowValue(a.ConversionHelpers.ot(), hts);
+                                    cc.business_fax_number = businessFax = GetRowValue(a.ConversionHelpers.ou(), hts);
+                                    cc.personal_homepage = personalHomepage = GetRowValue(a.ConversionHelpers.ov(), hts);
+                                    cc.business_homepage = businessHomepage = GetRowValue(a.ConversionHelpers.ow(), hts);
+                                    cc.company_name = companyName = GetRowValue(a.ConversionHelpers.ox(), hts);
+                                    cc.title_nick_name = titleNickName = GetRowValue(a.ConversionHelpers.oy(), hts);
+                                    cc.nickname = nickname = GetRowValue(a.ConversionHelpers.oz(), hts);
+                                    cc.initials = initials = GetRowValue(a.ConversionHelpers.pa(), hts);
+                                    cc.middle_name = middleName = GetRowValue(a.ConversionHelpers.pb(), hts);
+                                    cc.last_name = lastName = GetRowValue(a.ConversionHelpers.pc(), hts);
+                                    cc.first_name = firstName = GetRowValue(a.ConversionHelpers.pd(), hts);
+                                    cc.suffix = suffix = GetRowValue(a.ConversionHelpers.pe(), hts);
+                                    cc.categories = categories = GetRowValue(a.ConversionHelpers.mi(), hts);
+                                    cc.office_location = officeLocation = GetRowValue(a.ConversionHelpers.pf(), hts);
+                                    cc.department = department = GetRowValue(a.ConversionHelpers.pg(), hts);
+                                    cc.profession = profession = GetRowValue(a.ConversionHelpers.ph(), hts);
+                                    cc.otherphoneno = otherPhone = GetRowValue(a.ConversionHelpers.pi(), hts);
+                                    cc.otherfaxno = otherFax = GetRowValue(a.ConversionHelpers.pj(), hts);
                                     if (string.IsNullOrEmpty(otherFax))
-                                        cc.otherfaxno = otherFax = AddDistinct(a.ConversionHelpers.qc(), hts);
-                                    cc.homephone2 = homePhone2 = AddDistinct(a.ConversionHelpers.pk(), hts);
-                                    cc.fallowupflag = followUpFlag = AddDistinct(a.ConversionHelpers.pl(), hts);
+                                        cc.otherfaxno = otherFax = GetRowValue(a.ConversionHelpers.qc(), hts);
+                                    cc.homephone2 = homePhone2 = GetRowValue(a.ConversionHelpers.pk(), hts);
+                                    cc.fallowupflag = followUpFlag = GetRowValue(a.ConversionHelpers.pl(), hts);
                                     // Empty contact e-mails are filled by position from the
                                     // recipients gathered above: lstTo[0], then [1], then [2].
                                     // lstTo is filled only on the column path, never on the

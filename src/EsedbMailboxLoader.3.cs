@@ -48,7 +48,7 @@ namespace Esedb.Mailbox
 
                 // A table that cannot be found or opened leaves messageInfo unfilled. The returned
                 // handle is only tested here, not kept.
-                if (FindOrOpenTable(tblnm, ConversionHelpers.fi()) != null)
+                if (GetTableInfo(tblnm, ConversionHelpers.fi()) != null)
                 {
 
                     // Columns come from the comma-separated MESSAGE_2013_2016_2019_COLUMN list. A
@@ -69,8 +69,8 @@ namespace Esedb.Mailbox
 
                                 // msg_type selects how bodyData is decoded below. The body column
                                 // is handed to HexToUtf8 or DecodeDocumentText, never used raw.
-                                string msg_type = AddDistinct(ConversionHelpers.qf(), r_rows);
-                                bodyData = AddDistinct(ConversionHelpers.qg(), r_rows);
+                                string msg_type = GetRowValue(ConversionHelpers.qf(), r_rows);
+                                bodyData = GetRowValue(ConversionHelpers.qg(), r_rows);
 
                                 // Exactly one of html_body, rtf_body or txt_body is set. Any
                                 // msg_type that matches neither qh() nor qi() is treated as plain
@@ -100,7 +100,7 @@ namespace Esedb.Mailbox
                                 {
                                     if (header.message_hasattachment.ToLower() == ConversionHelpers.qj())
                                     {
-                                        attachmentData = AddDistinct(ConversionHelpers.qk(), r_rows);
+                                        attachmentData = GetRowValue(ConversionHelpers.qk(), r_rows);
                                         if (!string.IsNullOrEmpty(attachmentData))
                                         {
                                             List<clsAttachment> clsAttachments = new List<clsAttachment>();
@@ -187,8 +187,8 @@ namespace Esedb.Mailbox
                                     // type.
                                     header.message_type = ConversionHelpers.qm();
 
-                                    string col_body_data_3 = AddDistinct(ConversionHelpers.qn(), r_rows);
-                                    string col_body_data_4 = AddDistinct(ConversionHelpers.qo(), r_rows);
+                                    string col_body_data_3 = GetRowValue(ConversionHelpers.qn(), r_rows);
+                                    string col_body_data_4 = GetRowValue(ConversionHelpers.qo(), r_rows);
 
                                     // The property column is decoded from hex, stripped of kk(),
                                     // and split on three separators with empty pieces dropped.
@@ -439,7 +439,7 @@ namespace Esedb.Mailbox
                                 {
                                     clsTask l_clsTask = new clsTask();
 
-                                    string col_body_data_3 = AddDistinct(ConversionHelpers.qn(), r_rows);
+                                    string col_body_data_3 = GetRowValue(ConversionHelpers.qn(), r_rows);
 
                                     // Same decoding and splitting as the appointment branch.
                                     string[] sp_calendar_data = HexToUtf8(col_body_data_3).Replace(ConversionHelpers.kk(), ConversionHelpers.fi()).Split(new string[] { ConversionHelpers.gm(), ConversionHelpers.jq(), ConversionHelpers.qp() }, StringSplitOptions.RemoveEmptyEntries);
@@ -569,7 +569,7 @@ namespace Esedb.Mailbox
                                     // Reached only when the task check fails.
                                     clsContact contact = new clsContact();
 
-                                    string contactData = AddDistinct(ConversionHelpers.qn(), r_rows) ;
+                                    string contactData = GetRowValue(ConversionHelpers.qn(), r_rows) ;
 
                                     // Three patterns are replaced by qz() in the hex text, before
                                     // HexToUtf8 runs. Moving them after decoding would change what

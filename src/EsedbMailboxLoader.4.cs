@@ -20,7 +20,7 @@ namespace Esedb.Mailbox
         {
             string tableName = a.ConversionHelpers.tj() + folder.table_name;
             // The table lookup must succeed before the column list is read from it.
-            if (this.FindOrOpenTable(tableName, a.ConversionHelpers.fi()) != null)
+            if (this.GetTableInfo(tableName, a.ConversionHelpers.fi()) != null)
             {
                 List<ColumnInfo> columns = this.GetTableColumnInfos(tableName, DatabaseHeaderInfo.ATTACHMENT_2013_2016_2019_COLUMN.Split(new char[] { ',' }));
                 if (columns != null)
@@ -214,15 +214,15 @@ namespace Esedb.Mailbox
         public List<MailBoxMessageHeader> GetMessageHeaders(MailboxFolder folder, Mailbox mailbox)
         {
             List<MailBoxMessageHeader> headers = new List<MailBoxMessageHeader>();
-            if (DatabaseVersion == a.ConversionHelpers.fq() || DatabaseVersion == a.ConversionHelpers.fr())
+            if (SystemPath == a.ConversionHelpers.fq() || SystemPath == a.ConversionHelpers.fr())
             {
                 headers = this.LoadMessageHeaders(folder);
             }
-            else if (DatabaseVersion == a.ConversionHelpers.fs())
+            else if (SystemPath == a.ConversionHelpers.fs())
             {
                 headers = this.ListMailboxMessages(folder, mailbox);
             }
-            else if (DatabaseVersion == a.ConversionHelpers.ft() || DatabaseVersion == a.ConversionHelpers.tr() || DatabaseVersion == a.ConversionHelpers.ts())
+            else if (SystemPath == a.ConversionHelpers.ft() || SystemPath == a.ConversionHelpers.tr() || SystemPath == a.ConversionHelpers.ts())
             {
                 headers = this.ListFolderMessages(folder);
             }
@@ -357,11 +357,11 @@ namespace Esedb.Mailbox
                 // with folder_id.
                 if (!string.IsNullOrEmpty(folder.table_name))
                 {
-                    tableInfo = this.FindOrOpenTable(folder.table_name, a.ConversionHelpers.fi());
+                    tableInfo = this.GetTableInfo(folder.table_name, a.ConversionHelpers.fi());
                 }
                 else
                 {
-                    tableInfo = this.FindOrOpenTable(folder.table_name, folder.folder_id);
+                    tableInfo = this.GetTableInfo(folder.table_name, folder.folder_id);
                 }
                 if (tableInfo != null)
                 {
@@ -593,7 +593,7 @@ namespace Esedb.Mailbox
         public string FindRootObjectId()
         {
             string rootId = a.ConversionHelpers.vp();
-            Esedb_table_info tableInfo = this.FindOrOpenTable(a.ConversionHelpers.vq(), a.ConversionHelpers.fi());
+            Esedb_table_info tableInfo = this.GetTableInfo(a.ConversionHelpers.vq(), a.ConversionHelpers.fi());
             if (tableInfo != null)
             {
                 List<ColumnInfo> columns = this.GetTableColumnInfos(tableInfo.Table_Name, DatabaseHeaderInfo.MYOBJECT_COLUMNS.Split(new char[] { ',' }));
@@ -655,7 +655,7 @@ namespace Esedb.Mailbox
                     }
                 }
             }
-            if (ExchangeVersion == a.ConversionHelpers.fp() && name == a.ConversionHelpers.fi())
+            if (LogDirectory == a.ConversionHelpers.fp() && name == a.ConversionHelpers.fi())
             {
                 name = a.ConversionHelpers.vv();
             }
@@ -712,21 +712,21 @@ namespace Esedb.Mailbox
         /// </summary>
         private void AddChildFolderNodes(TreeNode parentNode, string parentId, List<MailboxFolder> folders)
         {
-            EsedbMailboxLoader.FolderLoadContext context = new EsedbMailboxLoader.FolderLoadContext();
-            context.owner = this;
-            context.node = parentNode;
-            context.folders = folders;
-            List<MailboxFolder> list = this.GetChildFolders(context.folders, parentId);
+            EsedbMailboxLoader.FolderListHolder context = new EsedbMailboxLoader.FolderListHolder();
+            context.Owner = this;
+            context.ParentNode = parentNode;
+            context.Folders = folders;
+            List<MailboxFolder> list = this.GetChildFolders(context.Folders, parentId);
             if (list != null && list.Count > 0)
             {
                 using (List<MailboxFolder>.Enumerator enumerator = list.GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
-                        EsedbMailboxLoader.FolderNodeBuilder builder = new EsedbMailboxLoader.FolderNodeBuilder();
-                        builder.context = context;
-                        builder.folder = enumerator.Current;
-                        SetStatusText(a.ConversionHelpers.vx() + builder.folder.folder_name);
+                        EsedbMailboxLoader.FolderEntryContext builder = new EsedbMailboxLoader.FolderEntryContext();
+                        builder.Context = context;
+                        builder.Folder = enumerator.Current;
+                        SetStatusText(a.ConversionHelpers.vx() + builder.Folder.folder_name);
                         // Off the UI thread, node creation is handed to builder.AddFolderNode
                         // through Invoke. The branch below runs only on the UI thread.
                         if (this.FolderTree.InvokeRequired)
@@ -739,17 +739,17 @@ namespace Esedb.Mailbox
                             {
                                 // Children are counted first because folders named vy() or vz()
                                 // are hidden only when they have no children.
-                                int num = this.GetChildFolders(builder.context.folders, builder.folder.folder_id).Count;
-                                if (num != 0 || !(builder.folder.folder_name == a.ConversionHelpers.vy()))
+                                int num = this.GetChildFolders(builder.Context.Folders, builder.Folder.folder_id).Count;
+                                if (num != 0 || !(builder.Folder.folder_name == a.ConversionHelpers.vy()))
                                 {
-                                    if (num != 0 || !(builder.folder.folder_name == a.ConversionHelpers.vz()))
+                                    if (num != 0 || !(builder.Folder.folder_name == a.ConversionHelpers.vz()))
                                     {
-                                        int imageIndex = this.GetFolderImageIndex(builder.folder.folder_class, builder.folder.folder_name);
+                                        int imageIndex = this.GetFolderImageIndex(builder.Folder.folder_class, builder.Folder.folder_name);
                                         // The folder name is both the node key and its text. The
                                         // same image is used selected and unselected.
-                                        TreeNode treeNode = builder.context.node.Nodes.Add(builder.folder.folder_name, builder.folder.folder_name, imageIndex, imageIndex);
-                                        builder.folder.folder_node = treeNode;
-                                        this.AddChildFolderNodes(treeNode, builder.folder.folder_id, builder.context.folders);
+                                        TreeNode treeNode = builder.Context.ParentNode.Nodes.Add(builder.Folder.folder_name, builder.Folder.folder_name, imageIndex, imageIndex);
+                                        builder.Folder.folder_node = treeNode;
+                                        this.AddChildFolderNodes(treeNode, builder.Folder.folder_id, builder.Context.Folders);
                                     }
                                 }
                             }
@@ -817,12 +817,12 @@ namespace Esedb.Mailbox
         /// </summary>
         public void LoadMailboxTree(TreeNode rootNode)
         {
-            EsedbMailboxLoader.MailboxTreeContext treeContext = new EsedbMailboxLoader.MailboxTreeContext();
-            treeContext.RootNode = rootNode;
+            EsedbMailboxLoader.MailboxParentHolder treeContext = new EsedbMailboxLoader.MailboxParentHolder();
+            treeContext.ParentNode = rootNode;
             if (this.MailboxFolders == null)
             {
                 this.MailboxFolders = new List<MailboxFolder>();
-                Esedb_table_info tableInfo = this.FindOrOpenTable(a.ConversionHelpers.wt(), a.ConversionHelpers.fi());
+                Esedb_table_info tableInfo = this.GetTableInfo(a.ConversionHelpers.wt(), a.ConversionHelpers.fi());
                 if (tableInfo != null)
                 {
                     List<ColumnInfo> columns = this.GetTableColumnInfos(tableInfo.Table_Name, DatabaseHeaderInfo.FOLDER_2013_2016_2019_COLUMN.Split(new char[] { ',' }));
@@ -886,11 +886,11 @@ namespace Esedb.Mailbox
                 {
                     while (enumerator.MoveNext())
                     {
-                        EsedbMailboxLoader.MailboxLoadContext loadContext = new EsedbMailboxLoader.MailboxLoadContext();
+                        EsedbMailboxLoader.MailboxLoadContext3 loadContext = new EsedbMailboxLoader.MailboxLoadContext3();
                         loadContext.Context = treeContext;
-                        loadContext.Mailbox = enumerator.Current;
-                        string mailbox_id = loadContext.Mailbox.mailbox_id;
-                        SetStatusText(a.ConversionHelpers.xf() + loadContext.Mailbox.mailbox_name);
+                        loadContext.TargetMailbox = enumerator.Current;
+                        string mailbox_id = loadContext.TargetMailbox.mailbox_id;
+                        SetStatusText(a.ConversionHelpers.xf() + loadContext.TargetMailbox.mailbox_name);
                         if (this.FolderTree.InvokeRequired)
                         {
                             this.FolderTree.Invoke(new MethodInvoker(loadContext.EnsureRootNode));
@@ -901,9 +901,9 @@ namespace Esedb.Mailbox
                             {
                                 // The root node is created only when missing, so a repeated load
                                 // reuses it.
-                                if (loadContext.Mailbox.RootMailBoxNode == null)
+                                if (loadContext.TargetMailbox.RootMailBoxNode == null)
                                 {
-                                    loadContext.Mailbox.RootMailBoxNode = loadContext.Context.RootNode.Nodes.Add(loadContext.Mailbox.mailbox_name);
+                                    loadContext.TargetMailbox.RootMailBoxNode = loadContext.Context.ParentNode.Nodes.Add(loadContext.TargetMailbox.mailbox_name);
                                 }
                             }
                             catch
@@ -911,12 +911,12 @@ namespace Esedb.Mailbox
                             }
                         }
                         List<MailboxFolder> folders = GetFoldersByMailbox(mailbox_id);
-                        loadContext.Mailbox.FolderList = folders;
+                        loadContext.TargetMailbox.FolderList = folders;
                         // AddFolderNodes gets null when MailboxFolders is null.
-                        this.AddFolderNodes(folders, loadContext.Mailbox.RootMailBoxNode, mailbox_id);
+                        this.AddFolderNodes(folders, loadContext.TargetMailbox.RootMailBoxNode, mailbox_id);
                         if (this.FolderTree.InvokeRequired)
                         {
-                            this.FolderTree.Invoke(new MethodInvoker(loadContext.ExpandRootNode));
+                            this.FolderTree.Invoke(new MethodInvoker(loadContext.ExpandAllRootNode));
                         }
                         else
                         {
@@ -924,7 +924,7 @@ namespace Esedb.Mailbox
                             {
                                 // If the root node could not be created, ExpandAll throws, and
                                 // that exception is dropped.
-                                loadContext.Mailbox.RootMailBoxNode.ExpandAll();
+                                loadContext.TargetMailbox.RootMailBoxNode.ExpandAll();
                             }
                             catch
                             {
@@ -940,12 +940,12 @@ namespace Esedb.Mailbox
         /// </summary>
         public void LoadLegacyMailboxTree(TreeNode rootNode)
         {
-            EsedbMailboxLoader.LegacyTreeContext treeContext = new EsedbMailboxLoader.LegacyTreeContext();
-            treeContext.TreeNode = rootNode;
+            EsedbMailboxLoader.MailboxParentHolder treeContext = new EsedbMailboxLoader.MailboxParentHolder();
+            treeContext.ParentNode = rootNode;
             if (this.MailboxFolders == null)
             {
                 this.MailboxFolders = new List<MailboxFolder>();
-                Esedb_table_info tableInfo = this.FindOrOpenTable(a.ConversionHelpers.xg(), a.ConversionHelpers.fi());
+                Esedb_table_info tableInfo = this.GetTableInfo(a.ConversionHelpers.xg(), a.ConversionHelpers.fi());
                 if (tableInfo != null)
                 {
                     List<ColumnInfo> columns = this.GetTableColumnInfos(tableInfo.Table_Name, DatabaseHeaderInfo.FOLDER_20032007_COLUMN.Split(new char[] { ',' }));
@@ -1017,7 +1017,7 @@ namespace Esedb.Mailbox
                                             // The derived name is only a candidate. The table
                                             // found by the lookup supplies the stored name, and a
                                             // failed lookup clears table_name back to fi().
-                                            Esedb_table_info folderTableInfo = this.FindOrOpenTable(tableName, folderId);
+                                            Esedb_table_info folderTableInfo = this.GetTableInfo(tableName, folderId);
                                             if (folderTableInfo != null)
                                             {
                                                 tableName = folderTableInfo.Table_Name;
@@ -1064,14 +1064,14 @@ namespace Esedb.Mailbox
                 {
                     while (enumerator.MoveNext())
                     {
-                        EsedbMailboxLoader.LegacyMailboxContext mailboxContext = new EsedbMailboxLoader.LegacyMailboxContext();
+                        EsedbMailboxLoader.MailboxLoadContext3 mailboxContext = new EsedbMailboxLoader.MailboxLoadContext3();
                         mailboxContext.Context = treeContext;
-                        mailboxContext.Mailbox = enumerator.Current;
-                        string mailbox_id = mailboxContext.Mailbox.mailbox_id;
-                        SetStatusText(a.ConversionHelpers.xf() + mailboxContext.Mailbox.mailbox_name);
+                        mailboxContext.TargetMailbox = enumerator.Current;
+                        string mailbox_id = mailboxContext.TargetMailbox.mailbox_id;
+                        SetStatusText(a.ConversionHelpers.xf() + mailboxContext.TargetMailbox.mailbox_name);
                         if (this.FolderTree.InvokeRequired)
                         {
-                            this.FolderTree.Invoke(new MethodInvoker(mailboxContext.CreateRootNode));
+                            this.FolderTree.Invoke(new MethodInvoker(mailboxContext.EnsureRootNode));
                         }
                         else
                         {
@@ -1079,9 +1079,9 @@ namespace Esedb.Mailbox
                             {
                                 // The root node is created only once per mailbox, so a repeated
                                 // load reuses it.
-                                if (mailboxContext.Mailbox.RootMailBoxNode == null)
+                                if (mailboxContext.TargetMailbox.RootMailBoxNode == null)
                                 {
-                                    mailboxContext.Mailbox.RootMailBoxNode = mailboxContext.Context.TreeNode.Nodes.Add(mailboxContext.Mailbox.mailbox_name);
+                                    mailboxContext.TargetMailbox.RootMailBoxNode = mailboxContext.Context.ParentNode.Nodes.Add(mailboxContext.TargetMailbox.mailbox_name);
                                 }
                             }
                             catch
@@ -1089,11 +1089,11 @@ namespace Esedb.Mailbox
                             }
                         }
                         List<MailboxFolder> folders = GetFoldersByMailbox(mailbox_id);
-                        mailboxContext.Mailbox.FolderList = folders;
-                        this.AddFolderNodes(folders, mailboxContext.Mailbox.RootMailBoxNode, mailbox_id);
+                        mailboxContext.TargetMailbox.FolderList = folders;
+                        this.AddFolderNodes(folders, mailboxContext.TargetMailbox.RootMailBoxNode, mailbox_id);
                         if (this.FolderTree.InvokeRequired)
                         {
-                            this.FolderTree.Invoke(new MethodInvoker(mailboxContext.ExpandAllRootNodes));
+                            this.FolderTree.Invoke(new MethodInvoker(mailboxContext.ExpandAllRootNode));
                         }
                         else
                         {
@@ -1101,7 +1101,7 @@ namespace Esedb.Mailbox
                             {
                                 // A missing root node makes ExpandAll throw, and that exception is
                                 // dropped.
-                                mailboxContext.Mailbox.RootMailBoxNode.ExpandAll();
+                                mailboxContext.TargetMailbox.RootMailBoxNode.ExpandAll();
                             }
                             catch
                             {

@@ -201,7 +201,7 @@ namespace Esedb.Mailbox
             {
                 if (!string.IsNullOrEmpty(subject))
                 {
-                    subject = RemovePrefix(subject);
+                    subject = NormalizeNulNewlines(subject);
                     subject = subject.Replace(Props.STRING_SEMICOLON, Props.NO_STRING);
                     foreach (string str in subject.Split(new string[] { Props.BACK_SLASH_RN }, StringSplitOptions.RemoveEmptyEntries))
                     {
@@ -291,7 +291,7 @@ namespace Esedb.Mailbox
             if (folder != null)
             {
                 string strTable = Props.S_MESSAGES + folder.table_name;
-                Esedb_table_info tableInfo = FindOrOpenTable(strTable, Props.NO_STRING);
+                Esedb_table_info tableInfo = GetTableInfo(strTable, Props.NO_STRING);
                 if (tableInfo != null)
                 {
                     List<ColumnInfo> columns = GetTableColumnInfos(tableInfo.Table_Name, DatabaseHeaderInfo.HEADER_2013_COLUMN.Split(new char[] { ',' }));
@@ -306,10 +306,10 @@ namespace Esedb.Mailbox
                                 List<Hashtable> rows = esedb_Data_Rows.Rows;
                                 if (rows != null)
                                 {
-                                    string rowMessage_folder_id = AddDistinct(Props.ROW_MESSAGE_FOLDER_ID, rows);
+                                    string rowMessage_folder_id = GetRowValue(Props.ROW_MESSAGE_FOLDER_ID, rows);
                                     if (folder.folder_id == rowMessage_folder_id)
                                     {
-                                        string rowMessage_type = AddDistinct(Props.ROW_MESSAGE_CLASS, rows);
+                                        string rowMessage_type = GetRowValue(Props.ROW_MESSAGE_CLASS, rows);
                                         // Every class in the list must match exactly, except the
                                         // last two, which exclude any class containing them.
                                         if (!(
@@ -340,11 +340,11 @@ namespace Esedb.Mailbox
                                             rowMessage_type.Contains(Props.MSG_NOTE_RULES_V)
                                             ))
                                         {
-                                            string rowMessage_header_id = AddDistinct(Props.ROW_MESSAGE_ENTRYID, rows);
-                                            string rowMessage_hasattachment = AddDistinct(Props.ROW_MESSAGE_ATTACHMENT, rows);
-                                            string rowMessage_from = AddDistinct(Props.ROW_MESSAGE_SENDER_EMAIL_ADDRESS, rows);
-                                            string rowTransport_Headers = AddDistinct(Props.ROW_MESSAGE_TRANSPORT_HEADERS, rows);
-                                            string rowMessage_to = AddDistinct(Props.ROW_MESSAGE_TO, rows);
+                                            string rowMessage_header_id = GetRowValue(Props.ROW_MESSAGE_ENTRYID, rows);
+                                            string rowMessage_hasattachment = GetRowValue(Props.ROW_MESSAGE_ATTACHMENT, rows);
+                                            string rowMessage_from = GetRowValue(Props.ROW_MESSAGE_SENDER_EMAIL_ADDRESS, rows);
+                                            string rowTransport_Headers = GetRowValue(Props.ROW_MESSAGE_TRANSPORT_HEADERS, rows);
+                                            string rowMessage_to = GetRowValue(Props.ROW_MESSAGE_TO, rows);
                                             rowMessage_to = HexToUtf8(rowMessage_to);
                                             rowMessage_from = HexToUtf8(rowMessage_from);
                                             string strSenderName = Props.NO_STRING;
@@ -352,7 +352,7 @@ namespace Esedb.Mailbox
                                             string strMessageTo = Props.NO_STRING;
                                             string strMessageCc = Props.NO_STRING;
                                             string strMessageBcc = Props.NO_STRING;
-                                            string strMessageContent = AddDistinct(Props.ROW_MESSAGE_CONTENT_HW, rows);
+                                            string strMessageContent = GetRowValue(Props.ROW_MESSAGE_CONTENT_HW, rows);
                                             strMessageContent = HexToUtf8(strMessageContent);
                                             List<MimeHeader> MimeHeaderInfo = ParseMimeHeaders(strMessageContent, rowMessage_type);
                                             strSenderName = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_FROM);
@@ -408,14 +408,14 @@ namespace Esedb.Mailbox
                                             // Sent time tries the local column first, then the GMT
                                             // one. An empty result from FormatFileTime counts as
                                             // missing.
-                                            string strSentDate = AddDistinct(Props.ROW_MESSAGE_SENT_TIMELOCAL, rows);
+                                            string strSentDate = GetRowValue(Props.ROW_MESSAGE_SENT_TIMELOCAL, rows);
                                             if (!string.IsNullOrEmpty(strSentDate))
                                             {
                                                 strSentDate = FormatFileTime(strSentDate, Props.MESSAGE_DATE_FORMAT);
                                             }
                                             if (string.IsNullOrEmpty(strSentDate))
                                             {
-                                                strSentDate = AddDistinct(Props.ROW_MESSAGE_SENT_TIMEGMT, rows);
+                                                strSentDate = GetRowValue(Props.ROW_MESSAGE_SENT_TIMEGMT, rows);
                                                 if (!string.IsNullOrEmpty(strSentDate))
                                                 {
                                                     strSentDate = FormatFileTime(strSentDate, Props.MESSAGE_DATE_FORMAT);
@@ -423,7 +423,7 @@ namespace Esedb.Mailbox
                                             }
                                             if (string.IsNullOrEmpty(strSentDate))
                                             {
-                                                strSentDate = AddDistinct(Props.ROW_MESSAGE_SENT_TIMELOCAL, rows);
+                                                strSentDate = GetRowValue(Props.ROW_MESSAGE_SENT_TIMELOCAL, rows);
                                                 if (!string.IsNullOrEmpty(strSentDate))
                                                 {
                                                     strSentDate = FormatFileTime(strSentDate, Props.MESSAGE_DATE_FORMAT);
@@ -431,7 +431,7 @@ namespace Esedb.Mailbox
                                             }
                                             // The created date stays empty when its column is
                                             // empty.
-                                            string strCreatedDate = AddDistinct(Props.ROW_MESSAGE_CREATION_TIME, rows);
+                                            string strCreatedDate = GetRowValue(Props.ROW_MESSAGE_CREATION_TIME, rows);
                                             if (!string.IsNullOrEmpty(strCreatedDate))
                                             {
                                                 strCreatedDate = FormatFileTime(strCreatedDate, Props.MESSAGE_DATE_FORMAT);
@@ -480,15 +480,15 @@ namespace Esedb.Mailbox
                 // For S_2010_VERSION, the folder's table_name is part of the table name. Otherwise
                 // the base table name is used and table_name goes to FindOrOpenTable as a separate
                 // argument.
-                if (SchemaVersion() == Props.S_2010_VERSION)
+                if (SourcePath == Props.S_2010_VERSION)
                 {
                     strTable = Props.MESSAGE_HEADER_TABLE + folder.table_name;
-                    tableInfo = FindOrOpenTable(strTable, Props.NO_STRING);
+                    tableInfo = GetTableInfo(strTable, Props.NO_STRING);
                 }
                 else
                 {
                     strTable = Props.MESSAGE_HEADER_TABLE;  
-                    tableInfo = FindOrOpenTable(strTable, folder.table_name);
+                    tableInfo = GetTableInfo(strTable, folder.table_name);
                 }
                 if (tableInfo != null)
                 {
@@ -504,17 +504,17 @@ namespace Esedb.Mailbox
                                 List<Hashtable> rows = esedb_Data_Rows.Rows;
                                 if (rows != null)
                                 {
-                                    string strMessage_folder_id = AddDistinct(Props.HEADER_EFBB, rows);
-                                    string strMessage_header_id = AddDistinct(Props.MESSAGE_ENTRY_ID, rows);
-                                    string strMessage_type = AddDistinct(Props.MESSAGE_CLASS_STR, rows);
-                                    string strMessage_from = AddDistinct(Props.SENDER_EMAIL_ADDRESS, rows);
-                                    string strMessage_hasattachment = AddDistinct(Props.MESSAGE_ATTACHMENTS, rows);
-                                    string strSenderName = AddDistinct(Props.MESSAGE_SENDER, rows);
+                                    string strMessage_folder_id = GetRowValue(Props.HEADER_EFBB, rows);
+                                    string strMessage_header_id = GetRowValue(Props.MESSAGE_ENTRY_ID, rows);
+                                    string strMessage_type = GetRowValue(Props.MESSAGE_CLASS_STR, rows);
+                                    string strMessage_from = GetRowValue(Props.SENDER_EMAIL_ADDRESS, rows);
+                                    string strMessage_hasattachment = GetRowValue(Props.MESSAGE_ATTACHMENTS, rows);
+                                    string strSenderName = GetRowValue(Props.MESSAGE_SENDER, rows);
                                     // Only this fallback column is hex-decoded. The primary sender
                                     // column is used as read.
                                     if (string.IsNullOrEmpty(strMessage_from))
                                     {
-                                        strMessage_from = AddDistinct(Props.MESSAGE_SENDER_ADDRESS, rows);
+                                        strMessage_from = GetRowValue(Props.MESSAGE_SENDER_ADDRESS, rows);
                                         if (!string.IsNullOrEmpty(strMessage_from))
                                         {
                                             strMessage_from = DecodeHexSubject(strMessage_from);
@@ -526,7 +526,7 @@ namespace Esedb.Mailbox
                                     // then not added to the sender address below.
                                     if (string.IsNullOrEmpty(strSenderName) || !strSenderName.Contains(Props.LESS_THAN_SEPARATOR))
                                     {
-                                        strSenderName = AddDistinct(Props.MESSAGE_SENDER_NAME, rows);
+                                        strSenderName = GetRowValue(Props.MESSAGE_SENDER_NAME, rows);
                                         if (!string.IsNullOrEmpty(strSenderName))
                                         {
                                             strSenderName = DecodeHexSubject(strSenderName);
@@ -534,7 +534,7 @@ namespace Esedb.Mailbox
                                     }
                                     if (string.IsNullOrEmpty(strSenderName) || !strSenderName.Contains(Props.LESS_THAN_SEPARATOR))
                                     {
-                                        strSenderName = AddDistinct(Props.FILE_UNDER, rows);
+                                        strSenderName = GetRowValue(Props.FILE_UNDER, rows);
                                         if (!string.IsNullOrEmpty(strSenderName))
                                         {
                                             strSenderName = DecodeHexSubject(strSenderName);
@@ -543,14 +543,14 @@ namespace Esedb.Mailbox
                                     // The date falls back from submit time to delivery time to
                                     // last modification time, all formatted with
                                     // SHORT_DATE_FORMAT.
-                                    string strMessageDate = AddDistinct(Props.MESSAGE_CLIENT_SUBMIT_TIME, rows);
+                                    string strMessageDate = GetRowValue(Props.MESSAGE_CLIENT_SUBMIT_TIME, rows);
                                     if (!string.IsNullOrEmpty(strMessageDate))
                                     {
                                         strMessageDate = FormatFileTime(strMessageDate, Props.SHORT_DATE_FORMAT);
                                     }
                                     if (string.IsNullOrEmpty(strMessageDate))
                                     {
-                                        strMessageDate = AddDistinct(Props.MESSAGE_DELIVERY_TIME, rows);
+                                        strMessageDate = GetRowValue(Props.MESSAGE_DELIVERY_TIME, rows);
                                         if (!string.IsNullOrEmpty(strMessageDate))
                                         {
                                             strMessageDate = FormatFileTime(strMessageDate, Props.SHORT_DATE_FORMAT);
@@ -558,7 +558,7 @@ namespace Esedb.Mailbox
                                     }
                                     if (string.IsNullOrEmpty(strMessageDate))
                                     {
-                                        strMessageDate = AddDistinct(Props.LAST_MODIFICATION_TIME, rows);
+                                        strMessageDate = GetRowValue(Props.LAST_MODIFICATION_TIME, rows);
                                         if (!string.IsNullOrEmpty(strMessageDate))
                                         {
                                             strMessageDate = FormatFileTime(strMessageDate, Props.SHORT_DATE_FORMAT);
@@ -566,18 +566,18 @@ namespace Esedb.Mailbox
                                     }
                                     // Subject columns are tried in this order: MESSAGE_SUBJECT_NW,
                                     // then MESSAGE_SUBJECT, then NORMALIZED_SUBJECT.
-                                    string strMessageSubject = AddDistinct(Props.MESSAGE_SUBJECT_NW, rows);
+                                    string strMessageSubject = GetRowValue(Props.MESSAGE_SUBJECT_NW, rows);
                                     if (string.IsNullOrEmpty(strMessageSubject))
                                     {
-                                        strMessageSubject = AddDistinct(Props.MESSAGE_SUBJECT, rows);
+                                        strMessageSubject = GetRowValue(Props.MESSAGE_SUBJECT, rows);
                                     }
                                     if (string.IsNullOrEmpty(strMessageSubject))
                                     {
-                                        strMessageSubject = AddDistinct(Props.NORMALIZED_SUBJECT, rows);
+                                        strMessageSubject = GetRowValue(Props.NORMALIZED_SUBJECT, rows);
                                     }
-                                    string strBodyShort = AddDistinct(Props.MESSAGE_BODY, rows);
-                                    string ExtractedText = AddDistinct(Props.EXTRACTED_TEXT, rows);
-                                    string rowCreationTime = AddDistinct(Props.CREATION_TIME, rows);
+                                    string strBodyShort = GetRowValue(Props.MESSAGE_BODY, rows);
+                                    string ExtractedText = GetRowValue(Props.EXTRACTED_TEXT, rows);
+                                    string rowCreationTime = GetRowValue(Props.CREATION_TIME, rows);
                                     // The name is appended once, wrapped in SENDER_NAME_START and
                                     // SENDER_NAME_END. It is skipped if the address already holds
                                     // SENDER_NAME_START.
@@ -650,7 +650,7 @@ namespace Esedb.Mailbox
             if (MailboxFolders == null)
             {
                 MailboxFolders = new List<MailboxFolder>();
-                Esedb_table_info tableInfo = FindOrOpenTable(Props.FOLDERS, Props.NO_STRING);
+                Esedb_table_info tableInfo = GetTableInfo(Props.FOLDERS, Props.NO_STRING);
                 if (tableInfo != null)
                 {
                     List<ColumnInfo> columns = GetTableColumnInfos(tableInfo.Table_Name, DatabaseHeaderInfo.FOLDER_20032007_COLUMN.Split(new char[] { ',' }));
@@ -665,11 +665,11 @@ namespace Esedb.Mailbox
                                 List<Hashtable> rows = esedb_Data_Rows.Rows;
                                 if (rows != null)
                                 {
-                                    string FolderId = AddDistinct(Props.HEADER_EFBB, rows);
-                                    string ParentFolderId = AddDistinct(Props.HEADER_PARENT_FOLDER_ID, rows);
-                                    string MessageName = AddDistinct(Props.DISPLAY_NAME, rows);
-                                    string MailboxId = AddDistinct(Props.MAILBOX_NUMBER, rows);
-                                    string FolderClass = AddDistinct(Props.FOLDER_TYPE, rows);
+                                    string FolderId = GetRowValue(Props.HEADER_EFBB, rows);
+                                    string ParentFolderId = GetRowValue(Props.HEADER_PARENT_FOLDER_ID, rows);
+                                    string MessageName = GetRowValue(Props.DISPLAY_NAME, rows);
+                                    string MailboxId = GetRowValue(Props.MAILBOX_NUMBER, rows);
+                                    string FolderClass = GetRowValue(Props.FOLDER_TYPE, rows);
                                     string MailboxName = GetMailboxName(MailboxId);
                                     string table_name = Props.NO_STRING;
                                     if (!string.IsNullOrEmpty(MailboxName))
@@ -756,9 +756,9 @@ namespace Esedb.Mailbox
                     // blocks until it returns, so RootMailBoxNode is set before the folders are
                     // added under it. The direct branch does the same work when already on the UI
                     // thread.
-                    if (GetUiControl().InvokeRequired)
+                    if (FolderTree.InvokeRequired)
                     {
-                        GetUiControl().Invoke(new System.Windows.Forms.MethodInvoker(mbox.EnsureRootNode));
+                        FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(mbox.EnsureRootNode));
                     }
                     else
                     {
@@ -778,9 +778,9 @@ namespace Esedb.Mailbox
                     AddFolderNodes(rootlevelfolders, mbox.TargetMailbox.RootMailBoxNode, MailboxId);
                     // Expanding comes after the folder nodes are added, so the whole new subtree
                     // opens. It goes through the UI thread for the same reason as the root node.
-                    if (GetUiControl().InvokeRequired)
+                    if (FolderTree.InvokeRequired)
                     {
-                        GetUiControl().Invoke(new System.Windows.Forms.MethodInvoker(mbox.ExpandAllRootNode));
+                        FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(mbox.ExpandAllRootNode));
                     }
                     else
                     {
@@ -839,26 +839,26 @@ namespace Esedb.Mailbox
         /// </summary>
         public void WriteLog(string status)
         {
-            if (string.IsNullOrEmpty(GetLogFilePath()))
+            if (string.IsNullOrEmpty(LogFilePath))
             {
-                TempDirectory(Props.NR_XML_DIR_PATH);
+                LogFilePath = Props.NR_XML_DIR_PATH;
             }
             try
             {
-                if (Getstreamwriter() == null)
+                if (LogWriter == null)
                 {
                     // The writer is created once per instance. An existing log is deleted first
                     // because FileMode.OpenOrCreate would keep the old bytes past the end of the
                     // new text. Each run therefore starts a fresh file headed by the current time.
-                    if (System.IO.File.Exists(GetLogFilePath()))
+                    if (System.IO.File.Exists(LogFilePath))
                     {
-                        System.IO.File.Delete(GetLogFilePath());
+                        System.IO.File.Delete(LogFilePath);
                     }
-                    System.IO.FileStream fs = new System.IO.FileStream(GetLogFilePath(), System.IO.FileMode.OpenOrCreate);
-                    LogWriter(new System.IO.StreamWriter(fs));
-                    Getstreamwriter().WriteLine(System.DateTime.Now.ToString());
+                    System.IO.FileStream fs = new System.IO.FileStream(LogFilePath, System.IO.FileMode.OpenOrCreate);
+                    LogWriter = new System.IO.StreamWriter(fs);
+                    LogWriter.WriteLine(System.DateTime.Now.ToString());
                 }
-                WriteLogLine(status, Getstreamwriter());
+                WriteLogLine(status, LogWriter);
                 SetStatusText(status);
             }
             catch (Exception)
@@ -894,7 +894,7 @@ namespace Esedb.Mailbox
 
                 psi.FileName = Props.PYG_PROCESS;
                 psi.WorkingDirectory = System.Environment.SystemDirectory;
-                psi.Arguments = Props.PYG_OPTION_ARGS + this.RetrieveDatabasePath() + Props.PYG_RECURSIVE;
+                psi.Arguments = Props.PYG_OPTION_ARGS + this.DatabasePath + Props.PYG_RECURSIVE;
                 psi.UseShellExecute = false;
                 psi.ErrorDialog = false;
                 psi.CreateNoWindow = true;
@@ -918,7 +918,7 @@ namespace Esedb.Mailbox
                         fsize = fsize.Trim();
                         try
                         {
-                            this.PageSize(Convert.ToInt32(fsize));
+                            this.PageSize = Convert.ToInt32(fsize);
                         }
                         catch
                         {
@@ -931,7 +931,7 @@ namespace Esedb.Mailbox
                         fsize = fsize.Trim();
                         try
                         {
-                            this.SourcePath(fsize);
+                            this.SourcePath = fsize;
                         }
                         catch
                         {
@@ -965,8 +965,8 @@ namespace Esedb.Mailbox
         public Esedb_Data_Rows ReadTableRows(string strTable, List<ColumnInfo> columns, bool header2013, string filter, string parentfolder)
         {
             Esedb_Data_Rows dataRows = null;
-            using (Table tabl = new Table(ESESessionIDAssigning(),
-                TableID(),
+            using (Table tabl = new Table(Session,
+                DatabaseId,
                 strTable,
                 OpenTableGrbit.ReadOnly))
             {
@@ -986,19 +986,19 @@ namespace Esedb.Mailbox
                     {
                     }
                     int damagedINTValue = (int)damagedLValue;
-                    Api.JetSetCurrentIndex(ESESessionIDAssigning(), tabl, filter);
-                    Api.MakeKey(ESESessionIDAssigning(), tabl, damagedINTValue, MakeKeyGrbit.NewKey);
+                    Api.JetSetCurrentIndex(Session, tabl, filter);
+                    Api.MakeKey(Session, tabl, damagedINTValue, MakeKeyGrbit.NewKey);
                 }
                 else
                 {
                     // Otherwise parentfolder is hex text turned into a byte key.
                     byte[] value = HexToBytes(parentfolder);
-                    Api.JetSetCurrentIndex(ESESessionIDAssigning(), tabl, filter);
-                    Api.MakeKey(ESESessionIDAssigning(), tabl, value, MakeKeyGrbit.NewKey);
+                    Api.JetSetCurrentIndex(Session, tabl, filter);
+                    Api.MakeKey(Session, tabl, value, MakeKeyGrbit.NewKey);
                 }
                 // SeekEQ lands on the first entry equal to the key. Columns are read at that
                 // position only, so later matching entries are not read.
-                if (Api.TrySeek(ESESessionIDAssigning(), tabl, SeekGrbit.SeekEQ))
+                if (Api.TrySeek(Session, tabl, SeekGrbit.SeekEQ))
                 {
                     dataRows = new Esedb_Data_Rows();
                     allRows = new List<Hashtable>();
@@ -1014,8 +1014,8 @@ namespace Esedb.Mailbox
         }
         public void LoadTableIndexes(string strTable, string strIndex)
         {
-            foreach (IndexInfo itemIndex in Api.GetTableIndexes(ESESessionIDAssigning(), 
-                TableID(), 
+            foreach (IndexInfo itemIndex in Api.GetTableIndexes(Session, 
+                DatabaseId, 
                 strTable))
             {
                 var indexInfo = new Esedb_table_column_index();

@@ -44,7 +44,7 @@ namespace Esedb.Mailbox
                         bool value;
                         try
                         {
-                            bool? retrieved = Api.RetrieveColumnAsBoolean(GetSession(), table, columnId);
+                            bool? retrieved = Api.RetrieveColumnAsBoolean(Session, table, columnId);
                             // GetValueOrDefault turns a null column into false, or into 0 in the
                             // numeric cases below. A stored false or zero and a null column then
                             // give the same text.
@@ -72,7 +72,7 @@ namespace Esedb.Mailbox
                         long value;
                         try
                         {
-                            long ?retrieved = Api.RetrieveColumnAsInt64(GetSession(), table, columnId);
+                            long ?retrieved = Api.RetrieveColumnAsInt64(Session, table, columnId);
                             value = retrieved.GetValueOrDefault();
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), value));
                             break;
@@ -90,7 +90,7 @@ namespace Esedb.Mailbox
                         double value;
                         try
                         {
-                            double? retrieved = Api.RetrieveColumnAsDouble(GetSession(), table, columnId);
+                            double? retrieved = Api.RetrieveColumnAsDouble(Session, table, columnId);
                             value = retrieved.GetValueOrDefault();
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), value));
                             break;
@@ -108,7 +108,7 @@ namespace Esedb.Mailbox
                         float value;
                         try
                         {
-                            float ?retrieved = Api.RetrieveColumnAsFloat(GetSession(), table, columnId);
+                            float ?retrieved = Api.RetrieveColumnAsFloat(Session, table, columnId);
                             value = retrieved.GetValueOrDefault();
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), value));
                             break;
@@ -127,7 +127,7 @@ namespace Esedb.Mailbox
                         int value;
                         try
                         {
-                            int? retrieved = Api.RetrieveColumnAsInt32(GetSession(), table, columnId);
+                            int? retrieved = Api.RetrieveColumnAsInt32(Session, table, columnId);
                             value= retrieved.GetValueOrDefault();
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), value));
                             break;
@@ -161,7 +161,7 @@ namespace Esedb.Mailbox
 
                             // A null value read from a text column is stored as fi(), the same
                             // text used when the read fails.
-                            str = Api.RetrieveColumnAsString(GetSession(), table, columnId, encoding) ?? a.ConversionHelpers.fi();
+                            str = Api.RetrieveColumnAsString(Session, table, columnId, encoding) ?? a.ConversionHelpers.fi();
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), str));
                             break;
 
@@ -188,7 +188,7 @@ namespace Esedb.Mailbox
                                 encoding1 = Encoding.ASCII;
                             }
 
-                            str1 = Api.RetrieveColumnAsString(GetSession(), table, columnId, encoding1) ?? a.ConversionHelpers.fi();
+                            str1 = Api.RetrieveColumnAsString(Session, table, columnId, encoding1) ?? a.ConversionHelpers.fi();
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), str1));
                             break;
 
@@ -207,7 +207,7 @@ namespace Esedb.Mailbox
                         {
                             // The short is widened to int before formatting; the text is the same
                             // either way.
-                            short? retrieved = Api.RetrieveColumnAsInt16(GetSession(), table, columnId);
+                            short? retrieved = Api.RetrieveColumnAsInt16(Session, table, columnId);
                             @short = retrieved.GetValueOrDefault();
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), @short));
                             break;
@@ -227,7 +227,7 @@ namespace Esedb.Mailbox
 
                         try
                         {
-                            byte? retrieved = Api.RetrieveColumnAsByte(GetSession(), table, columnId);
+                            byte? retrieved = Api.RetrieveColumnAsByte(Session, table, columnId);
                             // The nullable is passed to string.Format as it is. A null column
                             // therefore gives an empty value here, while the numeric cases above
                             // turn null into zero. UnsignedShort, UnsignedLong, GUID and the
@@ -250,15 +250,15 @@ namespace Esedb.Mailbox
                             // When the mode equals ft(), the column's raw bytes are written as hex
                             // and not converted. Otherwise it is read as a DateTime and formatted,
                             // and a null value gives an empty value.
-                            if (GetDateTimeMode() == a.ConversionHelpers.ft())
+                            if (SystemPath == a.ConversionHelpers.ft())
                             {
-                                byte[] rawBytes = Api.RetrieveColumn(GetSession(), table, columnId);
+                                byte[] rawBytes = Api.RetrieveColumn(Session, table, columnId);
                                 row.Add(name, string.Format(a.ConversionHelpers.tt(), BytesToHex(rawBytes)));
                                 break;
                             }
                             else
                             {
-                                DateTime? dateTime = Api.RetrieveColumnAsDateTime(GetSession(), table, columnId);
+                                DateTime? dateTime = Api.RetrieveColumnAsDateTime(Session, table, columnId);
                                 row.Add(name, string.Format(a.ConversionHelpers.tt(), dateTime));
                                 break;
                             }
@@ -275,7 +275,7 @@ namespace Esedb.Mailbox
                     {
                         try
                         {
-                            ushort?  retrieved = Api.RetrieveColumnAsUInt16(GetSession(), table, columnId);
+                            ushort?  retrieved = Api.RetrieveColumnAsUInt16(Session, table, columnId);
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), retrieved));
                             break;
 
@@ -291,7 +291,7 @@ namespace Esedb.Mailbox
                     {
                         try
                         {
-                            uint? retrieved = Api.RetrieveColumnAsUInt32(GetSession(), table, columnId);
+                            uint? retrieved = Api.RetrieveColumnAsUInt32(Session, table, columnId);
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), retrieved));
                             break;
 
@@ -308,7 +308,7 @@ namespace Esedb.Mailbox
                     {
                         try
                         {
-                            Guid? retrieved = Api.RetrieveColumnAsGuid(GetSession(), table, columnId);
+                            Guid? retrieved = Api.RetrieveColumnAsGuid(Session, table, columnId);
                             row.Add(name, string.Format(a.ConversionHelpers.tt(), retrieved));
                             break;
 
@@ -326,7 +326,7 @@ namespace Esedb.Mailbox
                     {
                         // Any other column type, such as binary, is stored as the hex text of its
                         // raw bytes.
-                        byte[] bytes = Api.RetrieveColumn(GetSession(), table, columnId);
+                        byte[] bytes = Api.RetrieveColumn(Session, table, columnId);
 
                         row.Add(name, string.Format(a.ConversionHelpers.tt(), BytesToHex(bytes)));
                         
@@ -356,7 +356,7 @@ namespace Esedb.Mailbox
             
             try
             {
-                using (Table table = new Table(GetSession(), GetDatabaseId(), tableName, OpenTableGrbit.ReadOnly))
+                using (Table table = new Table(Session, DatabaseId, tableName, OpenTableGrbit.ReadOnly))
                 {
                     try
                     {
@@ -372,22 +372,22 @@ namespace Esedb.Mailbox
                                 // Tells the engine the cursor will be walked sequentially, so it
                                 // can read ahead. Sequential mode is a hint only; results stay the
                                 // same either way.
-                                Api.JetSetTableSequential(GetSession(), table, SetTableSequentialGrbit.None);
+                                Api.JetSetTableSequential(Session, table, SetTableSequentialGrbit.None);
 
 
                                 // keyValue is hex text; HexToBytes turns it into the bytes used to
                                 // build the index key. NewKey starts a fresh key, so any key
                                 // already built on this cursor is discarded.
                                 byte[] keyBytes = HexToBytes(keyValue);
-                                Api.JetSetCurrentIndex(GetSession(), table, indexName);
-                                Api.MakeKey(GetSession(), table, keyBytes, MakeKeyGrbit.NewKey);
+                                Api.JetSetCurrentIndex(Session, table, indexName);
+                                Api.MakeKey(Session, table, keyBytes, MakeKeyGrbit.NewKey);
 
 
                                 // SeekGE lands on the first index entry equal to or greater than
                                 // the key. It does not require an exact match, so later records
                                 // can have other key values. If no entry is at or above the key,
                                 // nothing is added and the result is an empty list.
-                                if (Api.TrySeek(GetSession(), table, SeekGrbit.SeekGE))
+                                if (Api.TrySeek(Session, table, SeekGrbit.SeekGE))
                                 {
                                     ColumnInfo keyColumn = null;
 
@@ -501,7 +501,7 @@ namespace Esedb.Mailbox
                                         }
 
 
-                                    } while (Api.TryMoveNext(GetSession(), table));
+                                    } while (Api.TryMoveNext(Session, table));
 
                                 }
                                
@@ -515,14 +515,14 @@ namespace Esedb.Mailbox
                         {
                             try
                             {
-                                Api.JetSetTableSequential(GetSession(), table, SetTableSequentialGrbit.None);
+                                Api.JetSetTableSequential(Session, table, SetTableSequentialGrbit.None);
                                 // MoveBeforeFirst followed by TryMoveNext visits the first record
                                 // too and ends at once on an empty table. The scan follows the
                                 // cursor's current index, which for a freshly opened table is its
                                 // primary index.
-                                Api.MoveBeforeFirst(GetSession(), table);
+                                Api.MoveBeforeFirst(Session, table);
 
-                                while (Api.TryMoveNext(GetSession(), table))
+                                while (Api.TryMoveNext(Session, table))
                                 {
                                     // Same rule as in the index path: an error drops this record
                                     // and the scan continues.
@@ -552,7 +552,7 @@ namespace Esedb.Mailbox
                                 // Ends the sequential mode set before the scan. It is skipped if
                                 // the scan throws, though the table is closed by the using block
                                 // in any case.
-                                Api.JetResetTableSequential(GetSession(), table, ResetTableSequentialGrbit.None);
+                                Api.JetResetTableSequential(Session, table, ResetTableSequentialGrbit.None);
 
 
                             }
@@ -609,21 +609,21 @@ namespace Esedb.Mailbox
                     }
 
                     // The table is opened with the session passed in, but every seek and retrieval
-                    // below uses GetSession(). A cursor can only be used in the session that
+                    // below uses Session. A cursor can only be used in the session that
                     // opened it, so the caller must pass that same session.
                     using (Table table = new Table(session, databaseId, tableName, OpenTableGrbit.ReadOnly))
                     {
                         try
                         {                            
                             byte[] jetSeekKeys = HexToBytes(keyValue);
-                            Api.JetSetCurrentIndex(GetSession(), table, indexName);
-                            Api.MakeKey(GetSession(), table, jetSeekKeys, MakeKeyGrbit.NewKey);
+                            Api.JetSetCurrentIndex(Session, table, indexName);
+                            Api.MakeKey(Session, table, jetSeekKeys, MakeKeyGrbit.NewKey);
 
                             // SeekEQ needs an exact match on the key. Only that one record is
                             // written; the cursor is never moved to a next record. If the seek
                             // fails, no line is written, but the file has still been created or
                             // opened.
-                            if (Api.TrySeek(GetSession(), table, SeekGrbit.SeekEQ))
+                            if (Api.TrySeek(Session, table, SeekGrbit.SeekEQ))
                             {
                                 List<string> values = null;
 
@@ -648,7 +648,7 @@ namespace Esedb.Mailbox
                                                     bool flag;
                                                     try
                                                     {
-                                                        bool? nullable = Api.RetrieveColumnAsBoolean(GetSession(), table, columnid);
+                                                        bool? nullable = Api.RetrieveColumnAsBoolean(Session, table, columnid);
                                                         flag = nullable.GetValueOrDefault();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, flag));
 
@@ -671,7 +671,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        long? nullable1 = Api.RetrieveColumnAsInt64(GetSession(), table, columnid);
+                                                        long? nullable1 = Api.RetrieveColumnAsInt64(Session, table, columnid);
                                                         num = nullable1.GetValueOrDefault();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, num));
 
@@ -694,7 +694,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        double? nullable2 = Api.RetrieveColumnAsDouble(GetSession(), table, columnid);
+                                                        double? nullable2 = Api.RetrieveColumnAsDouble(Session, table, columnid);
                                                         num1 = nullable2.GetValueOrDefault();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, num1));
 
@@ -717,7 +717,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        float? nullable3 = Api.RetrieveColumnAsFloat(GetSession(), table, columnid);
+                                                        float? nullable3 = Api.RetrieveColumnAsFloat(Session, table, columnid);
                                                         num2 = nullable3.GetValueOrDefault();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, num2));
 
@@ -740,7 +740,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        int? nullable4 = Api.RetrieveColumnAsInt32(GetSession(), table, columnid);
+                                                        int? nullable4 = Api.RetrieveColumnAsInt32(Session, table, columnid);
                                                         num3 = nullable4.GetValueOrDefault();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, num3));
 
@@ -771,7 +771,7 @@ namespace Esedb.Mailbox
                                                             encoding = Encoding.ASCII;
                                                         }
 
-                                                        value = Api.RetrieveColumnAsString(GetSession(), table, columnid, encoding) ?? a.ConversionHelpers.fi();
+                                                        value = Api.RetrieveColumnAsString(Session, table, columnid, encoding) ?? a.ConversionHelpers.fi();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, value));
 
 
@@ -801,7 +801,7 @@ namespace Esedb.Mailbox
                                                             encoding1 = Encoding.ASCII;
                                                         }
 
-                                                        value1 = Api.RetrieveColumnAsString(GetSession(), table, columnid, encoding1) ?? a.ConversionHelpers.fi();
+                                                        value1 = Api.RetrieveColumnAsString(Session, table, columnid, encoding1) ?? a.ConversionHelpers.fi();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, value1));
 
 
@@ -823,7 +823,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        short? nullable5 = Api.RetrieveColumnAsInt16(GetSession(), table, columnid);
+                                                        short? nullable5 = Api.RetrieveColumnAsInt16(Session, table, columnid);
                                                         num4 = nullable5.GetValueOrDefault();
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, num4));
 
@@ -844,7 +844,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        byte? nullable6 = Api.RetrieveColumnAsByte(GetSession(), table, columnid);
+                                                        byte? nullable6 = Api.RetrieveColumnAsByte(Session, table, columnid);
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, nullable6));
 
 
@@ -866,15 +866,15 @@ namespace Esedb.Mailbox
 
                                                         // Same rule as in ReadRowColumns: in ft() mode the
                                                         // raw bytes are written as hex.
-                                                        if (GetDateTimeMode() == a.ConversionHelpers.ft())
+                                                        if (SystemPath == a.ConversionHelpers.ft())
                                                         {
-                                                            byte[] nullable7 = Api.RetrieveColumn(GetSession(), table, columnid);
+                                                            byte[] nullable7 = Api.RetrieveColumn(Session, table, columnid);
                                                             values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, BytesToHex(nullable7)));                                                            
 
                                                         }
                                                         else
                                                         {
-                                                            DateTime? nullable8 = Api.RetrieveColumnAsDateTime(GetSession(), table, columnid);
+                                                            DateTime? nullable8 = Api.RetrieveColumnAsDateTime(Session, table, columnid);
                                                             values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, nullable8));
                                                             break;
                                                         }
@@ -896,7 +896,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        ushort? nullable9 = Api.RetrieveColumnAsUInt16(GetSession(), table, columnid);
+                                                        ushort? nullable9 = Api.RetrieveColumnAsUInt16(Session, table, columnid);
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, nullable9));
 
                                                         break;
@@ -917,7 +917,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        uint? nullable10 = Api.RetrieveColumnAsUInt32(GetSession(), table, columnid);
+                                                        uint? nullable10 = Api.RetrieveColumnAsUInt32(Session, table, columnid);
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, nullable10));
 
                                                         break;
@@ -938,7 +938,7 @@ namespace Esedb.Mailbox
                                                     try
                                                     {
 
-                                                        Guid? nullable11 = Api.RetrieveColumnAsGuid(GetSession(), table, columnid);
+                                                        Guid? nullable11 = Api.RetrieveColumnAsGuid(Session, table, columnid);
                                                         values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, nullable11));
 
                                                         break;
@@ -957,7 +957,7 @@ namespace Esedb.Mailbox
 
                                                     try
                                                     {
-                                                        byte[] nullable = Api.RetrieveColumn(GetSession(), table, columnid);
+                                                        byte[] nullable = Api.RetrieveColumn(Session, table, columnid);
 
                                                         // Unlike ReadRowColumns, which writes the hex text,
                                                         // this case converts the bytes to hex and then

@@ -20,7 +20,7 @@ namespace Esedb.Mailbox
                 {
                     if (Mailbox.RootMailBoxNode == null)
                     {
-                        Mailbox.RootMailBoxNode = Owner.cb().Nodes.Add(Mailbox.mailbox_name);
+                        Mailbox.RootMailBoxNode = Owner.FolderTree.Nodes.Add(Mailbox.mailbox_name);
                     }
                 }
                 catch

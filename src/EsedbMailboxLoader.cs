@@ -44,6 +44,7 @@ namespace Esedb.Mailbox
         private Label statusLabel;
         private ToolStripStatusLabel statusStripLabel;
         private string outputDirectory;
+        private string logFilePath;
 
         #region -- SETTER GETTER --
         public int PageSize
@@ -171,6 +172,12 @@ namespace Esedb.Mailbox
             get { return this.outputDirectory; }
             set { this.outputDirectory = value; }
         }
+
+        public string LogFilePath
+        {
+            get { return this.logFilePath; }
+            set { this.logFilePath = value; }
+        }
         #endregion
 
 
@@ -193,9 +200,9 @@ namespace Esedb.Mailbox
                 {
                     if (!string.IsNullOrEmpty(this.DatabasePath))
                     {
-                        this.ca("[+] Connecting to Esedb: " + this.DatabasePath);
-                        this.cl();
-                        this.ca("[+] \tPage size: " + this.PageSize.ToString());
+                        this.WriteLog("[+] Connecting to Esedb: " + this.DatabasePath);
+                        this.RunExternalTool();
+                        this.WriteLog("[+] \tPage size: " + this.PageSize.ToString());
                         this.LogDirectory = ConversionHelpers.fp();
                         // DatabasePageSize is a process-wide engine setting, so it is set before
                         // the Instance is created and initialised. A value that differs from the
@@ -228,16 +235,16 @@ namespace Esedb.Mailbox
                         // The file is attached read-only and then opened read-only. Both steps
                         // carry the flag, so the engine does not write to the file.
                         Api.JetAttachDatabase(this.Session, this.DatabasePath, AttachDatabaseGrbit.ReadOnly);
-                        this.ca("[+] Attached database: " + this.DatabasePath);
+                        this.WriteLog("[+] Attached database: " + this.DatabasePath);
                         JET_DBID openedDatabaseId;
                         Api.JetOpenDatabase(this.Session, this.DatabasePath, null, out openedDatabaseId, OpenDatabaseGrbit.ReadOnly);
-                        this.ca("[+] Opened database: " + this.DatabasePath);
+                        this.WriteLog("[+] Opened database: " + this.DatabasePath);
                         // DatabaseId and IsOpen are set only after both attach and open succeed. A
                         // throw before this point leaves IsOpen unchanged here and sets it to
                         // false in the catch.
                         this.DatabaseId = openedDatabaseId;
                         this.IsOpen = true;
-                        this.cm();
+                        this.ListTables();
                         return true;
                     }
                     // Reached only when DatabasePath is null or empty. The error text comes from
@@ -245,7 +252,7 @@ namespace Esedb.Mailbox
                     this.Session.Dispose();
                     this.Instance.Close();
                     this.LastError = ConversionHelpers.fx();
-                    this.ca("[+] Error: " + this.LastError);
+                    this.WriteLog("[+] Error: " + this.LastError);
                     return false;
                 }
                 catch (Exception ex)
@@ -355,7 +362,7 @@ namespace Esedb.Mailbox
         /// ConversionHelpers.fz(). The path is built before the try, so it is returned even when
         /// creating the directory, building the message or writing fails.
         /// </summary>
-        private string SaveMimeFile(MailBoxMessageHeader MailBoxMessageHeader)
+        public string SaveMimeFile(MailBoxMessageHeader MailBoxMessageHeader)
         {
             string result = Path.Combine(this.OutputDirectory, ConversionHelpers.fz());
             try

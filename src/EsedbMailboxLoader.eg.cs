@@ -12,7 +12,7 @@ namespace Esedb.Mailbox
             if (this.MailboxFolders == null)
             {
                 this.MailboxFolders = new System.Collections.Generic.List<vsplclsapi.MailboxFolder>();
-                vsplclsapi.Esedb_table_info folderTableInfo = this.FindOrOpenTable(a.ConversionHelpers.xg(), a.ConversionHelpers.fi());
+                vsplclsapi.Esedb_table_info folderTableInfo = this.GetTableInfo(a.ConversionHelpers.xg(), a.ConversionHelpers.fi());
                 if (folderTableInfo != null)
                 {
                     // The column list is split on ',', so no column name in it may contain a
@@ -32,11 +32,11 @@ namespace Esedb.Mailbox
                                 System.Collections.Generic.List<System.Collections.Hashtable> rows = esedb_Data_Rows.Rows;
                                 if (rows != null)
                                 {
-                                    string valByColumn = this.AddDistinct(a.ConversionHelpers.xh(), rows);
-                                    string valByColumn2 = this.AddDistinct(a.ConversionHelpers.xi(), rows);
-                                    string mailboxId = this.AddDistinct(a.ConversionHelpers.xj(), rows);
-                                    string folderName = this.AddDistinct(a.ConversionHelpers.mp(), rows);
-                                    string folder_class = this.AddDistinct(a.ConversionHelpers.xk(), rows);
+                                    string valByColumn = this.GetRowValue(a.ConversionHelpers.xh(), rows);
+                                    string valByColumn2 = this.GetRowValue(a.ConversionHelpers.xi(), rows);
+                                    string mailboxId = this.GetRowValue(a.ConversionHelpers.xj(), rows);
+                                    string folderName = this.GetRowValue(a.ConversionHelpers.mp(), rows);
+                                    string folder_class = this.GetRowValue(a.ConversionHelpers.xk(), rows);
                                     string valByColumn3 = this.GetMailboxName(mailboxId);
                                     string tableName = a.ConversionHelpers.fi();
                                     if (!string.IsNullOrEmpty(valByColumn3))
@@ -98,7 +98,7 @@ namespace Esedb.Mailbox
                                             // replaces the built one, so the stored name is the
                                             // one the database actually holds. When nothing is
                                             // found, tableName falls back to the fi() value.
-                                            vsplclsapi.Esedb_table_info esedb_table_info = this.FindOrOpenTable(tableName, valByColumn);
+                                            vsplclsapi.Esedb_table_info esedb_table_info = this.GetTableInfo(tableName, valByColumn);
                                             if (esedb_table_info != null)
                                             {
                                                 tableName = esedb_table_info.Table_Name;
@@ -152,15 +152,15 @@ namespace Esedb.Mailbox
                         // Tree nodes must be touched on the thread that owns the control. Invoke
                         // runs the delegate synchronously, so RootMailBoxNode is set before the
                         // folders are added below.
-                        if (GetFolderTreeView().InvokeRequired)
+                        if (FolderTree.InvokeRequired)
                         {
-                            GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                            FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                {
                                    // The null check keeps a node already made by LoadMailboxes.
                                    // Without it each mailbox would get a second root node.
                                    if (mailbox.RootMailBoxNode == null)
                                    {
-                                       mailbox.RootMailBoxNode = GetFolderTreeView().Nodes.Add(mailbox.mailbox_name);
+                                       mailbox.RootMailBoxNode = FolderTree.Nodes.Add(mailbox.mailbox_name);
                                    }
                                }));
                         }
@@ -170,7 +170,7 @@ namespace Esedb.Mailbox
                             {
                                 if (mailbox.RootMailBoxNode == null)
                                 {
-                                    mailbox.RootMailBoxNode = GetFolderTreeView().Nodes.Add(mailbox.mailbox_name);
+                                    mailbox.RootMailBoxNode = FolderTree.Nodes.Add(mailbox.mailbox_name);
                                 }
                             }
                             catch
@@ -188,9 +188,9 @@ namespace Esedb.Mailbox
                         }
                         // Expand runs after the children are added so the first level of folders
                         // is visible.
-                        if (GetFolderTreeView().InvokeRequired)
+                        if (FolderTree.InvokeRequired)
                         {
-                            GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                            FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                {
                                    mailbox.RootMailBoxNode.Expand();
                                }));
@@ -228,7 +228,7 @@ namespace Esedb.Mailbox
                         this.MailboxFolders = new System.Collections.Generic.List<vsplclsapi.MailboxFolder>();
                         // In this layout every mailbox is looked up with the same table name, and
                         // the mailbox id is passed as the second argument.
-                        vsplclsapi.Esedb_table_info esedb_table_info = this.FindOrOpenTable(a.ConversionHelpers.xm(), mailbox.mailbox_id);
+                        vsplclsapi.Esedb_table_info esedb_table_info = this.GetTableInfo(a.ConversionHelpers.xm(), mailbox.mailbox_id);
                         if (esedb_table_info != null)
                         {
                             System.Collections.Generic.List<Microsoft.Isam.Esent.Interop.ColumnInfo> folder20032007Table = this.GetTableColumnInfos(esedb_table_info.Table_Name, vsplclsapi.DatabaseHeaderInfo.FOLDER_20032007_COLUMN.Split(new char[]
@@ -246,11 +246,11 @@ namespace Esedb.Mailbox
                                         System.Collections.Generic.List<System.Collections.Hashtable> rows = esedb_Data_Rows.Rows;
                                         if (rows != null)
                                         {
-                                            string valByColumn = this.AddDistinct(a.ConversionHelpers.xh(), rows);
-                                            string valByColumn2 = this.AddDistinct(a.ConversionHelpers.xi(), rows);
-                                            string valByColumn3 = this.AddDistinct(a.ConversionHelpers.xj(), rows);
-                                            string text = this.AddDistinct(a.ConversionHelpers.mp(), rows);
-                                            string folder_class = this.AddDistinct(a.ConversionHelpers.xk(), rows);
+                                            string valByColumn = this.GetRowValue(a.ConversionHelpers.xh(), rows);
+                                            string valByColumn2 = this.GetRowValue(a.ConversionHelpers.xi(), rows);
+                                            string valByColumn3 = this.GetRowValue(a.ConversionHelpers.xj(), rows);
+                                            string text = this.GetRowValue(a.ConversionHelpers.mp(), rows);
+                                            string folder_class = this.GetRowValue(a.ConversionHelpers.xk(), rows);
                                             string valByColumn4 = this.GetMailboxName(valByColumn3);
                                             text = text.Replace(a.ConversionHelpers.xa(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.gb(), a.ConversionHelpers.fi());
@@ -278,13 +278,13 @@ namespace Esedb.Mailbox
                             }
                         }
                         mailbox.FolderList = this.MailboxFolders;
-                        if (GetFolderTreeView().InvokeRequired)
+                        if (FolderTree.InvokeRequired)
                         {
-                            GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                            FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                {
                                    if (mailbox.RootMailBoxNode == null)
                                    {
-                                       mailbox.RootMailBoxNode = GetFolderTreeView().Nodes.Add(mailbox.mailbox_name);
+                                       mailbox.RootMailBoxNode = FolderTree.Nodes.Add(mailbox.mailbox_name);
                                    }
                                }));
                         }
@@ -294,7 +294,7 @@ namespace Esedb.Mailbox
                             {
                                 if (mailbox.RootMailBoxNode == null)
                                 {
-                                    mailbox.RootMailBoxNode = GetFolderTreeView().Nodes.Add(mailbox.mailbox_name);
+                                    mailbox.RootMailBoxNode = FolderTree.Nodes.Add(mailbox.mailbox_name);
                                 }
                             }
                             catch
@@ -306,9 +306,9 @@ namespace Esedb.Mailbox
                             mailbox.FolderList = this.MailboxFolders;
                             this.AddMailboxFolderNodes(this.MailboxFolders, mailbox.RootMailBoxNode, mailbox);
                         }
-                        if (GetFolderTreeView().InvokeRequired)
+                        if (FolderTree.InvokeRequired)
                         {
-                            GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                            FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                {
                                    mailbox.RootMailBoxNode.Expand();
                                }));
@@ -343,7 +343,7 @@ namespace Esedb.Mailbox
                         this.MailboxFolders = new System.Collections.Generic.List<vsplclsapi.MailboxFolder>();
                         // Each mailbox has its own folder table, named by the xn() prefix plus the
                         // mailbox id.
-                        vsplclsapi.Esedb_table_info esedb_table_info = this.FindOrOpenTable(a.ConversionHelpers.xn() + mailbox.mailbox_id, a.ConversionHelpers.fi());
+                        vsplclsapi.Esedb_table_info esedb_table_info = this.GetTableInfo(a.ConversionHelpers.xn() + mailbox.mailbox_id, a.ConversionHelpers.fi());
                         if (esedb_table_info != null)
                         {
                             // This layout uses the 2013/2016/2019 column list and different column
@@ -363,14 +363,14 @@ namespace Esedb.Mailbox
                                         System.Collections.Generic.List<System.Collections.Hashtable> rows = esedb_Data_Rows.Rows;
                                         if (rows != null)
                                         {
-                                            string valByColumn = this.AddDistinct(a.ConversionHelpers.wu(), rows);
-                                            string valByColumn2 = this.AddDistinct(a.ConversionHelpers.wv(), rows);
+                                            string valByColumn = this.GetRowValue(a.ConversionHelpers.wu(), rows);
+                                            string valByColumn2 = this.GetRowValue(a.ConversionHelpers.wv(), rows);
                                             // The mailbox id comes from the mailbox being loaded
                                             // rather than from the row.
                                             string mailbox_id = mailbox.mailbox_id;
-                                            string text = this.AddDistinct(a.ConversionHelpers.wx(), rows);
-                                            string folder_class = this.AddDistinct(a.ConversionHelpers.wy(), rows);
-                                            string message_count = this.AddDistinct(a.ConversionHelpers.wz(), rows);
+                                            string text = this.GetRowValue(a.ConversionHelpers.wx(), rows);
+                                            string folder_class = this.GetRowValue(a.ConversionHelpers.wy(), rows);
+                                            string message_count = this.GetRowValue(a.ConversionHelpers.wz(), rows);
                                             string valByColumn3 = this.GetMailboxName(mailbox_id);
                                             text = text.Replace(a.ConversionHelpers.xa(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.gb(), a.ConversionHelpers.fi());
@@ -398,13 +398,13 @@ namespace Esedb.Mailbox
                             }
                         }
                         mailbox.FolderList = this.MailboxFolders;
-                        if (GetFolderTreeView().InvokeRequired)
+                        if (FolderTree.InvokeRequired)
                         {
-                            GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                            FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                {
                                    if (mailbox.RootMailBoxNode == null)
                                    {
-                                       mailbox.RootMailBoxNode = GetFolderTreeView().Nodes.Add(mailbox.mailbox_name);
+                                       mailbox.RootMailBoxNode = FolderTree.Nodes.Add(mailbox.mailbox_name);
                                    }
                                }));
                         }
@@ -414,7 +414,7 @@ namespace Esedb.Mailbox
                             {
                                 if (mailbox.RootMailBoxNode == null)
                                 {
-                                    mailbox.RootMailBoxNode = GetFolderTreeView().Nodes.Add(mailbox.mailbox_name);
+                                    mailbox.RootMailBoxNode = FolderTree.Nodes.Add(mailbox.mailbox_name);
                                 }
                             }
                             catch
@@ -426,9 +426,9 @@ namespace Esedb.Mailbox
                             mailbox.FolderList = this.MailboxFolders;
                             this.AddMailboxFolderNodes(this.MailboxFolders, mailbox.RootMailBoxNode, mailbox);
                         }
-                        if (GetFolderTreeView().InvokeRequired)
+                        if (FolderTree.InvokeRequired)
                         {
-                            GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                            FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                {
                                    mailbox.RootMailBoxNode.Expand();
                                }));
@@ -456,12 +456,12 @@ namespace Esedb.Mailbox
             // Mailboxes is reset on every call, so earlier mailboxes and their node references are
             // dropped.
             this.Mailboxes = new System.Collections.Generic.List<vsplclsapi.Mailbox>();
-            vsplclsapi.Esedb_table_info esedb_table_info = this.FindOrOpenTable(a.ConversionHelpers.xp(), a.ConversionHelpers.fi());
+            vsplclsapi.Esedb_table_info esedb_table_info = this.GetTableInfo(a.ConversionHelpers.xp(), a.ConversionHelpers.fi());
             if (esedb_table_info != null)
             {
                 // The database version picks the column layout. A version that matches neither
                 // branch leaves Mailboxes empty.
-                if (GetDatabaseVersion() == a.ConversionHelpers.fq() || GetDatabaseVersion() == a.ConversionHelpers.fr() || GetDatabaseVersion() == a.ConversionHelpers.fs())
+                if (SystemPath == a.ConversionHelpers.fq() || SystemPath == a.ConversionHelpers.fr() || SystemPath == a.ConversionHelpers.fs())
                 {
                     System.Collections.Generic.List<Microsoft.Isam.Esent.Interop.ColumnInfo> mailbox20032007Table = this.GetTableColumnInfos(esedb_table_info.Table_Name, vsplclsapi.DatabaseHeaderInfo.MAILBOX_20032007_COLUMN.Split(new char[]
                     {
@@ -481,8 +481,8 @@ namespace Esedb.Mailbox
                                     string mailbox_name;
                                     // The raw name is stored first and then cleaned, so the
                                     // cleaned name set below is the one the mailbox keeps.
-                                    mailbox.mailbox_name = (mailbox_name = this.AddDistinct(a.ConversionHelpers.mp(), rows));
-                                    string valByColumn = this.AddDistinct(a.ConversionHelpers.xj(), rows);
+                                    mailbox.mailbox_name = (mailbox_name = this.GetRowValue(a.ConversionHelpers.mp(), rows));
+                                    string valByColumn = this.GetRowValue(a.ConversionHelpers.xj(), rows);
                                     mailbox.mailbox_id = valByColumn;
                                     // Here xb is replaced with xl before xq is removed, while the
                                     // newer layout removes xq first. Where the markers overlap,
@@ -504,12 +504,12 @@ namespace Esedb.Mailbox
                                     // loaders then add a fresh root node at the top level of the
                                     // tree view.
                                     System.Windows.Forms.TreeNode treeNode = null;
-                                    if (GetFolderTreeView().InvokeRequired)
+                                    if (FolderTree.InvokeRequired)
                                     {
                                         // The delegate assigns the captured treeNode, and Invoke
                                         // is synchronous, so the node is set before it is stored
                                         // on the mailbox.
-                                        GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                                        FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                            {
                                                try
                                                {
@@ -540,7 +540,7 @@ namespace Esedb.Mailbox
                         }
                     }
                 }
-                else if (GetDatabaseVersion() == a.ConversionHelpers.ft() || GetDatabaseVersion() == a.ConversionHelpers.tr() || GetDatabaseVersion() == a.ConversionHelpers.ts())
+                else if (SystemPath == a.ConversionHelpers.ft() || SystemPath == a.ConversionHelpers.tr() || SystemPath == a.ConversionHelpers.ts())
                 {
                     System.Collections.Generic.List<Microsoft.Isam.Esent.Interop.ColumnInfo> mailbox20132016Table = this.GetTableColumnInfos(esedb_table_info.Table_Name, vsplclsapi.DatabaseHeaderInfo.MAILBOX_2013_2016_2019_COLUMN.Split(new char[]
                     {
@@ -558,9 +558,9 @@ namespace Esedb.Mailbox
                                 if (rows != null)
                                 {
                                     string mailbox_name;
-                                    mailbox.mailbox_name = (mailbox_name = this.AddDistinct(a.ConversionHelpers.wx(), rows));
-                                    string valByColumn = this.AddDistinct(a.ConversionHelpers.xr(), rows);
-                                    string message_count = this.AddDistinct(a.ConversionHelpers.wz(), rows);
+                                    mailbox.mailbox_name = (mailbox_name = this.GetRowValue(a.ConversionHelpers.wx(), rows));
+                                    string valByColumn = this.GetRowValue(a.ConversionHelpers.xr(), rows);
+                                    string message_count = this.GetRowValue(a.ConversionHelpers.wz(), rows);
                                     mailbox.mailbox_id = valByColumn;
                                     mailbox_name = mailbox_name.Replace(a.ConversionHelpers.kk(), a.ConversionHelpers.fi());
                                     mailbox_name = mailbox_name.Replace(a.ConversionHelpers.xc(), a.ConversionHelpers.fi());
@@ -574,9 +574,9 @@ namespace Esedb.Mailbox
                                     mailbox.mailbox_name = mailbox_name;
                                     mailbox.message_count = message_count;
                                     System.Windows.Forms.TreeNode treeNode = null;
-                                    if (GetFolderTreeView().InvokeRequired)
+                                    if (FolderTree.InvokeRequired)
                                     {
-                                        GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                                        FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                            {
                                                try
                                                {
@@ -616,7 +616,7 @@ namespace Esedb.Mailbox
         private void AddFolderNodes(System.Collections.Generic.List<vsplclsapi.MailboxFolder> folderList, System.Windows.Forms.TreeNode parentTreeNode, string parentId)
         {
             // Only the folders returned for parentId are considered at this level.
-            System.Collections.Generic.List<vsplclsapi.MailboxFolder> subFolderList = this.ExtractAttachmentsByTable(folderList, parentId);
+            System.Collections.Generic.List<vsplclsapi.MailboxFolder> subFolderList = this.GetChildFolders(folderList, parentId);
             if (subFolderList != null && subFolderList.Count > 0)
             {
                 using (System.Collections.Generic.List<vsplclsapi.MailboxFolder>.Enumerator enumerator = subFolderList.GetEnumerator())
@@ -678,9 +678,9 @@ namespace Esedb.Mailbox
                         }
                         if (!flag)
                         {
-                            if (GetFolderTreeView().InvokeRequired)
+                            if (FolderTree.InvokeRequired)
                             {
-                                GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                                FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                    {
                                        try
                                        {
@@ -728,7 +728,7 @@ namespace Esedb.Mailbox
         private void AddMailboxFolderNodes(System.Collections.Generic.List<vsplclsapi.MailboxFolder> folderList, System.Windows.Forms.TreeNode parentTreeNode, vsplclsapi.Mailbox mailbox)
         {
             // Top-level folders are the ones returned for the mailbox id.
-            System.Collections.Generic.List<vsplclsapi.MailboxFolder> subFolderList = this.ExtractAttachmentsByTable(folderList, mailbox.mailbox_id);
+            System.Collections.Generic.List<vsplclsapi.MailboxFolder> subFolderList = this.GetChildFolders(folderList, mailbox.mailbox_id);
             if (subFolderList != null && subFolderList.Count > 0)
             {
                 using (System.Collections.Generic.List<vsplclsapi.MailboxFolder>.Enumerator enumerator = subFolderList.GetEnumerator())
@@ -800,9 +800,9 @@ namespace Esedb.Mailbox
                         }
                         if (!flag)
                         {
-                            if (GetFolderTreeView().InvokeRequired)
+                            if (FolderTree.InvokeRequired)
                             {
-                                GetFolderTreeView().Invoke(new System.Windows.Forms.MethodInvoker(delegate
+                                FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(delegate
                                    {
                                        try
                                        {
