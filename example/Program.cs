@@ -1,8 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using a;
-using Esedb.Mailbox;
 
 namespace Esedb.Mailbox.Example
 {
@@ -80,7 +80,12 @@ namespace Esedb.Mailbox.Example
             }
             foreach (vsplclsapi.Mailbox mailbox in loader.Mailboxes)
             {
-                foreach (vsplclsapi.MailboxFolder folder in mailbox.FolderList ?? loader.MailboxFolders)
+                List<vsplclsapi.MailboxFolder> folders = mailbox.FolderList ?? loader.MailboxFolders;
+                if (folders == null)
+                {
+                    continue;
+                }
+                foreach (vsplclsapi.MailboxFolder folder in folders)
                 {
                     if (folder.folder_node == node)
                     {

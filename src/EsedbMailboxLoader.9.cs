@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 
 namespace Esedb.Mailbox
 {
@@ -44,8 +43,8 @@ namespace Esedb.Mailbox
         }
 
         /// <summary>
-        /// Carries one status line to the control's thread; each method does what the direct
-        /// branch of SetStatusText does.
+        /// Carries one status line to the control's thread. There InvokeRequired is false, so
+        /// SetStatusText takes its direct branch for the list view or the labels.
         /// </summary>
         private sealed class LogLineUpdater
         {
@@ -54,36 +53,12 @@ namespace Esedb.Mailbox
 
             internal void AppendLogItem()
             {
-                try
-                {
-                    ListView list = owner.ItemListView;
-                    text = text.Replace(a.ConversionHelpers.ri(), a.ConversionHelpers.fi()).Replace(a.ConversionHelpers.rp(), a.ConversionHelpers.fi());
-                    ListViewItem listViewItem = new ListViewItem(text);
-                    if (list.Items.Count % 2 == 0)
-                    {
-                        listViewItem.Font = new System.Drawing.Font(listViewItem.Font, listViewItem.Font.Style | System.Drawing.FontStyle.Regular);
-                        listViewItem.ForeColor = System.Drawing.Color.Green;
-                    }
-                    list.Items.Add(listViewItem);
-                    list.EnsureVisible(list.Items.Count - 1);
-                    list.Invalidate();
-                    list.Update();
-                }
-                catch
-                {
-                }
+                owner.SetStatusText(text);
             }
 
             internal void SetStatusText()
             {
-                text = text.Replace(a.ConversionHelpers.ri(), a.ConversionHelpers.fi()).Replace(a.ConversionHelpers.rp(), a.ConversionHelpers.fi());
-                owner.StatusLabel.Text = text;
-                owner.StatusLabel.Update();
-                owner.StatusLabel.Refresh();
-                if (owner.StatusStripLabel != null)
-                {
-                    owner.StatusStripLabel.Text = text;
-                }
+                owner.SetStatusText(text);
             }
         }
     }

@@ -46,7 +46,8 @@ namespace Aspose.Email.Mapi
         public string Owner { get; set; }
     }
 
-    public class MapiCalendar
+    /// <summary>What a calendar item and a task share: recipients, attachments, subject and one body.</summary>
+    public abstract class MapiMessageItemBase
     {
         public MapiRecipientCollection Recipients { get; } = new MapiRecipientCollection();
         public MapiAttachmentCollection Attachments { get; } = new MapiAttachmentCollection();
@@ -60,28 +61,18 @@ namespace Aspose.Email.Mapi
             Body = content;
             BodyType = contentType;
         }
+    }
 
+    public class MapiCalendar : MapiMessageItemBase
+    {
         public DateTime StartDate { get; set; }
         public DateTime EndDate { get; set; }
         public string Location { get; set; }
         public MapiCalendarBusyStatus BusyStatus { get; set; }
     }
 
-    public class MapiTask
+    public class MapiTask : MapiMessageItemBase
     {
-        public MapiRecipientCollection Recipients { get; } = new MapiRecipientCollection();
-        public MapiAttachmentCollection Attachments { get; } = new MapiAttachmentCollection();
-        public string Subject { get; set; }
-        public string Body { get; private set; }
-        public BodyContentType BodyType { get; private set; }
-
-        /// <summary>Keeps the body and its type; a later call replaces both.</summary>
-        public void SetBodyContent(string content, BodyContentType contentType)
-        {
-            Body = content;
-            BodyType = contentType;
-        }
-
         public DateTime ReminderTime { get; set; }
         public DateTime StartDate { get; set; }
         public DateTime DueDate { get; set; }
