@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 
 namespace vsplclsapi
 {
@@ -23,16 +22,40 @@ namespace vsplclsapi
         }
 
         /// <summary>
-        /// Reads the message file. Its header fields From, To, Cc, Bcc, Date and Subject fill
-        /// MainEntity; a field the file does not carry stays null (Date stays DateTime.MinValue).
+        /// Reads the message file (the parsing is handed to MimeKit). Its header fields From, To,
+        /// Cc, Bcc, Date and Subject fill MainEntity; a field the file does not carry stays null
+        /// (Date stays DateTime.MinValue).
         /// </summary>
         public static Mime Parse(string fileName)
         {
             Mime mime = new Mime();
             mime.source = File.ReadAllBytes(fileName);
-            foreach (KeyValuePair<string, string> field in ReadHeaderFields(mime.source))
+            MimeKit.HeaderList headers;
+            try
             {
-                mime.mainEntity.SetField(field.Key, field.Value);
+                using (MemoryStream stream = new MemoryStream(mime.source))
+                {
+                    headers = MimeKit.HeaderList.Load(stream);
+                }
+            }
+            catch (FormatException)
+            {
+                // Text that opens with no header field carries none of the fields.
+                return mime;
+            }
+            MimeEntity entity = mime.mainEntity;
+            entity.From = AddressList.Parse(headers, MimeKit.HeaderId.From);
+            entity.To = AddressList.Parse(headers, MimeKit.HeaderId.To);
+            entity.Cc = AddressList.Parse(headers, MimeKit.HeaderId.Cc);
+            entity.Bcc = AddressList.Parse(headers, MimeKit.HeaderId.Bcc);
+            DateTimeOffset date;
+            if (headers.Contains(MimeKit.HeaderId.Date) && MimeKit.Utils.DateUtils.TryParse(headers[MimeKit.HeaderId.Date], out date))
+            {
+                entity.Date = date.LocalDateTime;
+            }
+            if (headers.Contains(MimeKit.HeaderId.Subject))
+            {
+                entity.Subject = headers[MimeKit.HeaderId.Subject];
             }
             return mime;
         }
@@ -47,134 +70,6 @@ namespace vsplclsapi
             {
                 File.WriteAllText(fileName, this.mainEntity.ToHeaderText(), new UTF8Encoding(false));
             }
-        }
-
-        /// <summary>
-        /// The header block ends at the first empty line (or at the end of the file). Continuation
-        /// lines, which start with a space or a tab, are joined to the line before them.
-        /// </summary>
-        private static List<KeyValuePair<string, string>> ReadHeaderFields(byte[] data)
-        {
-            int end = 0;
-            while (end < data.Length)
-            {
-                int lineEnd = Array.IndexOf(data, (byte)'\n', end);
-                int next = lineEnd < 0 ? data.Length : lineEnd + 1;
-                int length = (lineEnd < 0 ? data.Length : lineEnd) - end;
-                if (length == 0 || (length == 1 && data[end] == (byte)'\r'))
-                {
-                    break;
-                }
-                end = next;
-            }
-            string text;
-            try
-            {
-                text = new UTF8Encoding(false, true).GetString(data, 0, end);
-            }
-            catch (DecoderFallbackException)
-            {
-                // Eight-bit header text that is not UTF-8 is read byte for byte.
-                text = Encoding.GetEncoding(28591).GetString(data, 0, end);
-            }
-
-            List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-            StringBuilder current = null;
-            foreach (string rawLine in text.Split('\n'))
-            {
-                string line = rawLine.TrimEnd('\r');
-                if (line.Length > 0 && (line[0] == ' ' || line[0] == '\t'))
-                {
-                    if (current != null)
-                    {
-                        current.Append(line);
-                    }
-                    continue;
-                }
-                AddField(fields, current);
-                current = new StringBuilder(line);
-            }
-            AddField(fields, current);
-            return fields;
-        }
-
-        private static void AddField(List<KeyValuePair<string, string>> fields, StringBuilder line)
-        {
-            if (line == null)
-            {
-                return;
-            }
-            string text = line.ToString();
-            int colon = text.IndexOf(':');
-            if (colon > 0)
-            {
-                fields.Add(new KeyValuePair<string, string>(text.Substring(0, colon).Trim(), text.Substring(colon + 1).Trim()));
-            }
-        }
-
-        /// <summary>Decodes RFC 2047 encoded words; white space between two of them is dropped.</summary>
-        internal static string DecodeWords(string text)
-        {
-            if (string.IsNullOrEmpty(text) || text.IndexOf("=?", StringComparison.Ordinal) < 0)
-            {
-                return text;
-            }
-            text = Regex.Replace(text, @"(\?=)\s+(=\?)", "$1$2");
-            return Regex.Replace(text, @"=\?([^?\s]+)\?([BbQq])\?([^?\s]*)\?=", delegate(Match m)
-            {
-                try
-                {
-                    string charset = m.Groups[1].Value;
-                    int star = charset.IndexOf('*');
-                    if (star >= 0)
-                    {
-                        charset = charset.Substring(0, star);
-                    }
-                    Encoding encoding = Encoding.GetEncoding(charset);
-                    byte[] bytes;
-                    if (m.Groups[2].Value == "B" || m.Groups[2].Value == "b")
-                    {
-                        bytes = Convert.FromBase64String(m.Groups[3].Value);
-                    }
-                    else
-                    {
-                        bytes = DecodeQ(m.Groups[3].Value);
-                    }
-                    return encoding.GetString(bytes);
-                }
-                catch (Exception)
-                {
-                    return m.Value;
-                }
-            });
-        }
-
-        private static byte[] DecodeQ(string text)
-        {
-            List<byte> bytes = new List<byte>();
-            for (int i = 0; i < text.Length; i++)
-            {
-                char c = text[i];
-                if (c == '_')
-                {
-                    bytes.Add((byte)' ');
-                }
-                else if (c == '=' && i + 2 < text.Length && IsHex(text[i + 1]) && IsHex(text[i + 2]))
-                {
-                    bytes.Add(byte.Parse(text.Substring(i + 1, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
-                    i += 2;
-                }
-                else
-                {
-                    bytes.Add((byte)c);
-                }
-            }
-            return bytes.ToArray();
-        }
-
-        private static bool IsHex(char c)
-        {
-            return (c >= '0' && c <= '9') || (c >= 'A' && c <= 'F') || (c >= 'a' && c <= 'f');
         }
 
         /// <summary>
@@ -265,38 +160,6 @@ namespace vsplclsapi
 
         public string Subject { get; set; }
 
-        internal void SetField(string name, string value)
-        {
-            switch (name.ToLowerInvariant())
-            {
-                case "from":
-                    this.From = AddressList.Parse(this.From, value);
-                    break;
-                case "to":
-                    this.To = AddressList.Parse(this.To, value);
-                    break;
-                case "cc":
-                    this.Cc = AddressList.Parse(this.Cc, value);
-                    break;
-                case "bcc":
-                    this.Bcc = AddressList.Parse(this.Bcc, value);
-                    break;
-                case "subject":
-                    if (this.Subject == null)
-                    {
-                        this.Subject = Mime.DecodeWords(value);
-                    }
-                    break;
-                case "date":
-                    DateTime parsed;
-                    if (!this.hasDate && TryParseDate(value, out parsed))
-                    {
-                        this.Date = parsed;
-                    }
-                    break;
-            }
-        }
-
         /// <summary>The header block of a built message: the fields that are set, then a blank line.</summary>
         internal string ToHeaderText()
         {
@@ -351,68 +214,6 @@ namespace vsplclsapi
                 + sign + offset.Hours.ToString("00", CultureInfo.InvariantCulture) + offset.Minutes.ToString("00", CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Reads an RFC 5322 date (also the obsolete zone names); the result is local time.</summary>
-        private static bool TryParseDate(string value, out DateTime result)
-        {
-            result = DateTime.MinValue;
-            string text = Regex.Replace(value ?? string.Empty, @"\([^)]*\)", " ");
-            Match m = Regex.Match(text, @"(\d{1,2})\s+([A-Za-z]{3})[a-z]*\s+(\d{2,4})\s+(\d{1,2}):(\d{2})(?::(\d{2}))?\s*([+-]\d{4}|[A-Za-z]+)?");
-            if (m.Success)
-            {
-                int month = Array.FindIndex(Months, x => string.Equals(x, m.Groups[2].Value, StringComparison.OrdinalIgnoreCase)) + 1;
-                if (month > 0)
-                {
-                    try
-                    {
-                        int year = int.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
-                        if (m.Groups[3].Value.Length <= 2)
-                        {
-                            year += year < 50 ? 2000 : 1900;
-                        }
-                        else if (m.Groups[3].Value.Length == 3)
-                        {
-                            year += 1900;
-                        }
-                        DateTimeOffset parsed = new DateTimeOffset(year, month, int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture),
-                            int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture), int.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture),
-                            m.Groups[6].Success ? int.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture) : 0, ZoneOffset(m.Groups[7].Value));
-                        result = parsed.LocalDateTime;
-                        return true;
-                    }
-                    catch (ArgumentException)
-                    {
-                    }
-                }
-            }
-            DateTimeOffset loose;
-            if (DateTimeOffset.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out loose))
-            {
-                result = loose.LocalDateTime;
-                return true;
-            }
-            return false;
-        }
-
-        private static TimeSpan ZoneOffset(string zone)
-        {
-            if (zone.Length == 5 && (zone[0] == '+' || zone[0] == '-'))
-            {
-                TimeSpan offset = new TimeSpan(int.Parse(zone.Substring(1, 2), CultureInfo.InvariantCulture), int.Parse(zone.Substring(3, 2), CultureInfo.InvariantCulture), 0);
-                return zone[0] == '-' ? offset.Negate() : offset;
-            }
-            switch (zone.ToUpperInvariant())
-            {
-                case "EDT": return TimeSpan.FromHours(-4);
-                case "EST":
-                case "CDT": return TimeSpan.FromHours(-5);
-                case "CST":
-                case "MDT": return TimeSpan.FromHours(-6);
-                case "MST":
-                case "PDT": return TimeSpan.FromHours(-7);
-                case "PST": return TimeSpan.FromHours(-8);
-                default: return TimeSpan.Zero;
-            }
-        }
     }
 
     /// <summary>A list of mailbox addresses, as in a From, To, Cc or Bcc field.</summary>
@@ -446,157 +247,23 @@ namespace vsplclsapi
             return string.Join(",", parts.ToArray());
         }
 
-        /// <summary>
-        /// Adds the addresses of a header value to list (a new list when list is null). Items are
-        /// split at commas and semicolons outside quotes, comments and angle brackets; group names
-        /// ("name:" ... ";") are dropped.
-        /// </summary>
-        internal static AddressList Parse(AddressList list, string value)
+        /// <summary>The addresses of every header field with this id, or null when there is none.</summary>
+        internal static AddressList Parse(MimeKit.HeaderList headers, MimeKit.HeaderId id)
         {
-            if (list == null)
+            AddressList list = null;
+            foreach (MimeKit.Header header in headers)
             {
-                list = new AddressList();
-            }
-            foreach (string item in SplitItems(value ?? string.Empty))
-            {
-                MailboxAddress address = ParseItem(item);
-                if (address != null)
+                MimeKit.InternetAddressList addresses;
+                if (header.Id == id && MimeKit.InternetAddressList.TryParse(header.RawValue, out addresses))
                 {
-                    list.Add(address);
+                    list = list ?? new AddressList();
+                    foreach (MimeKit.MailboxAddress address in addresses.Mailboxes)
+                    {
+                        list.Add(new MailboxAddress(address.Name, address.Address));
+                    }
                 }
             }
             return list;
-        }
-
-        private static List<string> SplitItems(string value)
-        {
-            List<string> items = new List<string>();
-            StringBuilder current = new StringBuilder();
-            bool quoted = false;
-            bool angle = false;
-            int comment = 0;
-            for (int i = 0; i < value.Length; i++)
-            {
-                char c = value[i];
-                if (quoted)
-                {
-                    if (c == '\\' && i + 1 < value.Length)
-                    {
-                        current.Append(c).Append(value[++i]);
-                        continue;
-                    }
-                    if (c == '"')
-                    {
-                        quoted = false;
-                    }
-                }
-                else if (comment > 0)
-                {
-                    if (c == '(')
-                    {
-                        comment++;
-                    }
-                    else if (c == ')')
-                    {
-                        comment--;
-                    }
-                }
-                else if (c == '"')
-                {
-                    quoted = true;
-                }
-                else if (c == '(')
-                {
-                    comment = 1;
-                }
-                else if (c == '<')
-                {
-                    angle = true;
-                }
-                else if (c == '>')
-                {
-                    angle = false;
-                }
-                else if (!angle && (c == ',' || c == ';'))
-                {
-                    items.Add(current.ToString());
-                    current.Length = 0;
-                    continue;
-                }
-                else if (!angle && c == ':')
-                {
-                    // A group name ends here; its members follow.
-                    current.Length = 0;
-                    continue;
-                }
-                current.Append(c);
-            }
-            items.Add(current.ToString());
-            return items;
-        }
-
-        private static MailboxAddress ParseItem(string item)
-        {
-            item = item.Trim();
-            if (item.Length == 0)
-            {
-                return null;
-            }
-            int open = IndexOutsideQuotes(item, '<');
-            if (open >= 0)
-            {
-                int close = item.IndexOf('>', open + 1);
-                string address = (close < 0 ? item.Substring(open + 1) : item.Substring(open + 1, close - open - 1)).Trim();
-                string name = Unquote(item.Substring(0, open).Trim());
-                return new MailboxAddress(Mime.DecodeWords(name), address);
-            }
-            // Old form: address (Name).
-            Match m = Regex.Match(item, @"^([^\s(]+)\s*\((.*)\)\s*$");
-            if (m.Success)
-            {
-                return new MailboxAddress(Mime.DecodeWords(m.Groups[2].Value.Trim()), m.Groups[1].Value);
-            }
-            return new MailboxAddress(Unquote(item));
-        }
-
-        private static int IndexOutsideQuotes(string text, char wanted)
-        {
-            bool quoted = false;
-            for (int i = 0; i < text.Length; i++)
-            {
-                char c = text[i];
-                if (quoted && c == '\\')
-                {
-                    i++;
-                }
-                else if (c == '"')
-                {
-                    quoted = !quoted;
-                }
-                else if (!quoted && c == wanted)
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
-        private static string Unquote(string text)
-        {
-            if (text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"')
-            {
-                StringBuilder result = new StringBuilder();
-                for (int i = 1; i < text.Length - 1; i++)
-                {
-                    if (text[i] == '\\' && i + 1 < text.Length - 1)
-                    {
-                        i++;
-                    }
-                    result.Append(text[i]);
-                }
-                return result.ToString();
-            }
-            return text;
         }
     }
 
