@@ -37,7 +37,7 @@ namespace a
         public static string fj() { return "fj"; }
         public static string fk() { return "fk"; }
         public static string fl() { return "fl"; }
-        public static string fm() { return "fm"; }
+        public static string fm() { return System.Guid.NewGuid().ToString("N"); } // Stands for the hidden licence key, which stays hidden: no key passes OpenDatabase's check here.
         public static string fp() { return "fp"; }
         public static string fq() { return "fq"; }
         public static string fr() { return "fr"; }
