@@ -50,6 +50,9 @@ namespace Esedb.Mailbox
                             }
                         }
                     }
+                    // The temporary copies of the message text are not left behind.
+                    File.Delete(inputPath);
+                    File.Delete(outputPath);
                 }
             }
             catch { }

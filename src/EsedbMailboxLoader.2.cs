@@ -684,7 +684,7 @@ namespace Esedb.Mailbox
                                         cc.email1 = email1 = GetRowValue(a.ConversionHelpers.nc(), hts);
                                     if (string.IsNullOrEmpty(email1))
                                         cc.email1 = email1 = GetRowValue(a.ConversionHelpers.qb(), hts);
-                                    if (string.IsNullOrEmpty(displayAs))
+                                    if (string.IsNullOrEmpty(email1))
                                         cc.email1 = email1 = GetRowValue(a.ConversionHelpers.mt(), hts);
                                     cc.email2 = email2 = GetRowValue(a.ConversionHelpers.mv(), hts);
                                     if (string.IsNullOrEmpty(email2))
@@ -715,7 +715,8 @@ namespace Esedb.Mailbox
                                         cc.display_as2 = displayAs2 = GetRowValue(a.ConversionHelpers.nl(), hts);
                                     if (string.IsNullOrEmpty(displayAs2))
                                         cc.display_as2 = displayAs2 = GetRowValue(a.ConversionHelpers.nm(), hts);
-                                    cc.email3 = email3 = GetRowValue(a.ConversionHelpers.nn(), hts);
+                                    if (string.IsNullOrEmpty(email3))
+                                        cc.email3 = email3 = GetRowValue(a.ConversionHelpers.nn(), hts);
                                     cc.displayas3 = displayAs3 = GetRowValue(a.ConversionHelpers.no(), hts);
                                     cc.state = state = GetRowValue(a.ConversionHelpers.np(), hts);
                                     cc.city = city = GetRowValue(a.ConversionHelpers.nq(), hts);
@@ -753,7 +754,8 @@ namespace Esedb.Mailbox
                                     cc.business_country = businessCountry = GetRowValue(a.ConversionHelpers.oo(), hts);
                                     if (string.IsNullOrEmpty(businessCountry))
                                         cc.business_country = businessCountry = GetRowValue(a.ConversionHelpers.op(), hts);
-                                    cc.business_postal_code = businessPostalCode = GetRowValue(a.ConversionHelpers.oq(), hts);
+                                    if (string.IsNullOrEmpty(businessPostalCode))
+                                        cc.business_postal_code = businessPostalCode = GetRowValue(a.ConversionHelpers.oq(), hts);
                                     cc.business_phone = businessPhone = GetRowValue(a.ConversionHelpers.os(), hts);
                                     cc.business_phone2 = businessPhone2 = GetRowValue(a.ConversionHelpers.ot(), hts);
                                     cc.business_fax_number = businessFax = GetRowValue(a.ConversionHelpers.ou(), hts);

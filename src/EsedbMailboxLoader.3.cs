@@ -494,7 +494,9 @@ namespace Esedb.Mailbox
 
                                         try
                                         {
-                                            year_over = System.DateTime.Parse(header.message_date).Year;
+                                            // As in the appointment branch, only timestamps in
+                                            // the message's own year Y (Y-1 < year < Y+1) count.
+                                            year_over = year_before = System.DateTime.Parse(header.message_date).Year;
 
                                             year_over = year_over - 1;
                                             year_before = year_before + 1;
@@ -506,10 +508,9 @@ namespace Esedb.Mailbox
 
                                         int loop_count = col_body_data_3.Length / 2;
 
-                                        // Scanning begins at the midpoint of the hex text, since
-                                        // loop_count is half its length. Example: 64 characters
-                                        // start the scan at offset 32.
-                                        string small_array2 = col_body_data_3.Substring(loop_count);
+                                        // As in the appointment branch, the whole hex text is
+                                        // scanned from its start, one byte at a time.
+                                        string small_array2 = col_body_data_3;
                                         while (!string.IsNullOrEmpty(small_array2))
                                         {
                                             try

@@ -52,6 +52,12 @@ namespace Esedb.Mailbox
                                     // IsPathInsideDirectory below catches that case and ".." names
                                     // alike.
                                     string filePath = Path.Combine(this.TempDirectory, fileName);
+                                    // A name an earlier attachment of this message already took
+                                    // gets the attachment id in front, so both files are kept.
+                                    if (attachments.Exists(x => x.attachment_filepath == filePath))
+                                    {
+                                        filePath = Path.Combine(this.TempDirectory, attachment.attachment_id + "_" + fileName);
+                                    }
                                     try
                                     {
                                         // Nothing is written when the data column is empty or the
@@ -60,9 +66,8 @@ namespace Esedb.Mailbox
                                         if (!string.IsNullOrEmpty(hexString) && IsPathInsideDirectory(this.TempDirectory, filePath))
                                         {
                                             byte[] bytes = FilterEvenCharsToBytes(hexString);
-                                            // WriteAllBytes overwrites an existing file, so two
-                                            // attachments with the same name leave only the later
-                                            // one on disk.
+                                            // WriteAllBytes overwrites an existing file, such as
+                                            // one left by an earlier read of the message.
                                             File.WriteAllBytes(filePath, bytes);
                                         }
                                     }
@@ -113,6 +118,10 @@ namespace Esedb.Mailbox
                                     Directory.CreateDirectory(this.TempDirectory);
                                 }
                                 string filePath = Path.Combine(this.TempDirectory, fileName);
+                                if (attachments.Exists(x => x.attachment_filepath == filePath))
+                                {
+                                    filePath = Path.Combine(this.TempDirectory, attachment.attachment_id + "_" + fileName);
+                                }
                                 try
                                 {
                                     if (!string.IsNullOrEmpty(hexString) && IsPathInsideDirectory(this.TempDirectory, filePath))
@@ -164,6 +173,10 @@ namespace Esedb.Mailbox
                                     Directory.CreateDirectory(this.TempDirectory);
                                 }
                                 string filePath = Path.Combine(this.TempDirectory, fileName);
+                                if (attachments.Exists(x => x.attachment_filepath == filePath))
+                                {
+                                    filePath = Path.Combine(this.TempDirectory, attachment.attachment_id + "_" + fileName);
+                                }
                                 try
                                 {
                                     if (!string.IsNullOrEmpty(hexString) && IsPathInsideDirectory(this.TempDirectory, filePath))
@@ -480,7 +493,8 @@ namespace Esedb.Mailbox
                                             // When the text already holds an address, an invalid
                                             // one is replaced by the first valid comma-separated
                                             // candidate. If no candidate is valid, the whole list
-                                            // is substituted.
+                                            // is substituted. An empty address (nothing between
+                                            // the delimiters) is filled in between them.
                                             string address = this.ExtractBetween(fromText, a.ConversionHelpers.ga(), a.ConversionHelpers.gc());
                                             if (!IsValidAddress(address))
                                             {
@@ -492,7 +506,8 @@ namespace Esedb.Mailbox
                                                         break;
                                                     }
                                                 }
-                                                fromText = fromText.Replace(address, email_senders);
+                                                fromText = address.Length > 0 ? fromText.Replace(address, email_senders)
+                                                    : fromText.Replace(a.ConversionHelpers.ga() + a.ConversionHelpers.gc(), a.ConversionHelpers.ga() + email_senders + a.ConversionHelpers.gc());
                                             }
                                         }
                                     }
@@ -875,6 +890,7 @@ namespace Esedb.Mailbox
                     }
                 }
             }
+            this.ClearMailboxes();
             // AddMailbox is called once per folder, so it sees each mailbox id repeatedly.
             foreach (MailboxFolder mailboxFolder2 in this.MailboxFolders)
             {
@@ -1054,6 +1070,7 @@ namespace Esedb.Mailbox
                     }
                 }
             }
+            this.ClearMailboxes();
             foreach (MailboxFolder mailboxFolder2 in this.MailboxFolders)
             {
                 this.AddMailbox(mailboxFolder2.mailbox_id, mailboxFolder2.parent_folder_id, mailboxFolder2.folder_name);

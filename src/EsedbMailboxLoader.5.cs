@@ -22,9 +22,9 @@ namespace Esedb.Mailbox
                 updateExisting = true;
             }
             List<string> Emails = new List<string>();
-            // Splitting an empty string yields one empty entry, so Emails always holds at least
-            // one item. The joining block below therefore runs even when no address was found.
-            foreach (string strFrom in partPropertyName_from.Split(','))
+            // Empty entries are dropped, so a missing header adds no stray separator to the
+            // joined list.
+            foreach (string strFrom in partPropertyName_from.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 Emails.Add(strFrom);
             }
@@ -739,7 +739,9 @@ namespace Esedb.Mailbox
                     }
                 }
             }
-            // AddMailbox runs for every cached folder on each call.
+            // AddMailbox runs for every cached folder on each call, after ClearMailboxes drops
+            // the mailboxes of an earlier call.
+            ClearMailboxes();
             foreach (MailboxFolder folder in MailboxFolders)
             {
                 AddMailbox(folder.mailbox_id, folder.parent_folder_id, folder.folder_name);
@@ -793,6 +795,32 @@ namespace Esedb.Mailbox
                         }
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Removes the root nodes of the mailboxes an earlier load made and empties the list, so a
+        /// repeated load derives each mailbox and its nodes once.
+        /// </summary>
+        private void ClearMailboxes()
+        {
+            if (Mailboxes != null)
+            {
+                foreach (vsplclsapi.Mailbox mailbox in Mailboxes)
+                {
+                    if (mailbox.RootMailBoxNode != null)
+                    {
+                        if (FolderTree.InvokeRequired)
+                        {
+                            FolderTree.Invoke(new System.Windows.Forms.MethodInvoker(mailbox.RootMailBoxNode.Remove));
+                        }
+                        else
+                        {
+                            mailbox.RootMailBoxNode.Remove();
+                        }
+                    }
+                }
+                Mailboxes = null;
             }
         }
 
@@ -952,6 +980,7 @@ namespace Esedb.Mailbox
                 catch
                 {
                 }
+                Pyge.Dispose();
             }
             catch
             {

@@ -148,15 +148,16 @@ namespace Esedb.Mailbox
                         {
 
                             // Code page 1200 is UTF-16, the same value as JET_CP.Unicode used in
-                            // ExportTableToFile. Every other code page is decoded as ASCII, which
-                            // replaces each byte above 0x7F with '?'.
+                            // ExportTableToFile. Every other code page is decoded with its own
+                            // encoding (1252 for JET_CP.ASCII), so bytes above 0x7F keep their
+                            // letters.
                             if ((int)column.Cp == 1200)
                             {
                                 encoding = Encoding.Unicode;
                             }
                             else
                             {
-                                encoding = Encoding.ASCII;
+                                encoding = Encoding.GetEncoding((int)column.Cp);
                             }
 
                             // A null value read from a text column is stored as fi(), the same
@@ -185,7 +186,7 @@ namespace Esedb.Mailbox
                             }
                             else
                             {
-                                encoding1 = Encoding.ASCII;
+                                encoding1 = Encoding.GetEncoding((int)column.Cp);
                             }
 
                             str1 = Api.RetrieveColumnAsString(Session, table, columnId, encoding1) ?? a.ConversionHelpers.fi();
@@ -592,13 +593,14 @@ namespace Esedb.Mailbox
             {
                 Directory.CreateDirectory(a.ConversionHelpers.abh() + folderName);
             }
+                StreamWriter writer = null;
                 try
                 {
 
                 // Opened in append mode. Exporting the same table and key again adds to the
                 // existing file rather than replacing it. The file is created even when the seek
                 // later finds no record.
-                StreamWriter writer = new StreamWriter(a.ConversionHelpers.abh() + folderName + a.ConversionHelpers.xc() + tableName + a.ConversionHelpers.xl() + keyValue + a.ConversionHelpers.abi(), true);                                    
+                writer = new StreamWriter(a.ConversionHelpers.abh() + folderName + a.ConversionHelpers.xc() + tableName + a.ConversionHelpers.xl() + keyValue + a.ConversionHelpers.abi(), true);                                    
                     List<string> strs = new List<string>();
                    
                     IEnumerable<ColumnInfo> columns = Api.GetTableColumns(session, databaseId, tableName);
@@ -768,7 +770,7 @@ namespace Esedb.Mailbox
                                                         }
                                                         else
                                                         {
-                                                            encoding = Encoding.ASCII;
+                                                            encoding = Encoding.GetEncoding((int)column.Cp);
                                                         }
 
                                                         value = Api.RetrieveColumnAsString(Session, table, columnid, encoding) ?? a.ConversionHelpers.fi();
@@ -798,7 +800,7 @@ namespace Esedb.Mailbox
                                                         }
                                                         else
                                                         {
-                                                            encoding1 = Encoding.ASCII;
+                                                            encoding1 = Encoding.GetEncoding((int)column.Cp);
                                                         }
 
                                                         value1 = Api.RetrieveColumnAsString(Session, table, columnid, encoding1) ?? a.ConversionHelpers.fi();
@@ -1005,6 +1007,8 @@ namespace Esedb.Mailbox
                 }
                 catch 
                 {
+                    // A failure after the file was opened still closes it.
+                    writer?.Close();
                 }
             
         }

@@ -33,9 +33,10 @@ namespace Esedb.Mailbox
             {
                 Directory.CreateDirectory(a.ConversionHelpers.abh() + folderName);
             }
+            StreamWriter writer = null;
             try
             {
-                StreamWriter writer = new StreamWriter(a.ConversionHelpers.abh() + folderName + a.ConversionHelpers.xc() + tableName + a.ConversionHelpers.abk(), true);
+                writer = new StreamWriter(a.ConversionHelpers.abh() + folderName + a.ConversionHelpers.xc() + tableName + a.ConversionHelpers.abk(), true);
                 List<string> colHeader = new List<string>();
                 // The columns are fetched once and drive both the header and every row, so each
                 // field stays under its own column name.
@@ -149,8 +150,8 @@ namespace Esedb.Mailbox
                                             try
                                             {
                                                 // Columns whose code page is not Unicode are decoded
-                                                // as ASCII, so bytes above 0x7F come out as '?'.
-                                                var encoding = columnInfo.Cp == JET_CP.Unicode ? Encoding.Unicode : Encoding.ASCII;
+                                                // with their own code page (1252 for JET_CP.ASCII).
+                                                var encoding = columnInfo.Cp == JET_CP.Unicode ? Encoding.Unicode : Encoding.GetEncoding((int)columnInfo.Cp);
                                                 v6 = Microsoft.Isam.Esent.Interop.Api.RetrieveColumnAsString(session, table, columnid, encoding) ?? a.ConversionHelpers.fi();
                                                 colvalues.Add(string.Format(a.ConversionHelpers.abl(), v6));
                                             }
@@ -162,7 +163,7 @@ namespace Esedb.Mailbox
                                         case JET_coltyp.Text:
                                             try
                                             {
-                                                var encoding = columnInfo.Cp == JET_CP.Unicode ? Encoding.Unicode : Encoding.ASCII;
+                                                var encoding = columnInfo.Cp == JET_CP.Unicode ? Encoding.Unicode : Encoding.GetEncoding((int)columnInfo.Cp);
                                                 v7 = Microsoft.Isam.Esent.Interop.Api.RetrieveColumnAsString(session, table, columnid, encoding) ?? a.ConversionHelpers.fi();
                                                 colvalues.Add(string.Format(a.ConversionHelpers.abl(), v7));
                                             }
@@ -280,6 +281,8 @@ namespace Esedb.Mailbox
             }
             catch
             {
+                // A failure after the file was opened still closes it.
+                writer?.Close();
             }
         }
 
@@ -572,6 +575,9 @@ namespace Esedb.Mailbox
                             }
                         }
                     }
+                    // The temporary copies of the message text are not left behind.
+                    File.Delete(tempHTMLPath);
+                    File.Delete(tempRTFPath);
                 }
             }
             catch

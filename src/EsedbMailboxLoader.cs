@@ -248,9 +248,9 @@ namespace Esedb.Mailbox
                         return true;
                     }
                     // Reached only when DatabasePath is null or empty. The error text comes from
-                    // ConversionHelpers.fx().
-                    this.Session.Dispose();
-                    this.Instance.Close();
+                    // ConversionHelpers.fx(). A fresh loader has no Session or Instance yet.
+                    this.Session?.Dispose();
+                    this.Instance?.Close();
                     this.LastError = ConversionHelpers.fx();
                     this.WriteLog("[+] Error: " + this.LastError);
                     return false;
@@ -259,9 +259,10 @@ namespace Esedb.Mailbox
                 {
                     // DatabasePath is cleared on failure, so a retry has to set it again before
                     // calling TryOpen.
+                    // Session and Instance are null when the throw came before they were made.
                     this.DatabasePath = null;
-                    this.Session.Dispose();
-                    this.Instance.Close();
+                    this.Session?.Dispose();
+                    this.Instance?.Close();
                     this.IsOpen = false;
                     this.LastError = ex.Message;
                     flag = false;
@@ -897,21 +898,37 @@ namespace Esedb.Mailbox
                     catch
                     {
                     }
-                    // These date parses share the outer try rather than having their own. Text
-                    // DateTime.Parse cannot read leaves this field and every later one unset: the
-                    // remaining dates, subject, owner, body and attachments. Each date is read in
-                    // the current culture.
+                    // Each date is read in the current culture and, as in ToMapiCalendar, has its
+                    // own try: text DateTime.Parse cannot read leaves only that field unset.
                     if (!string.IsNullOrEmpty(MailBoxMessageHeader.messageInfo.task.task_reminder))
                     {
-                        mapiTask.ReminderTime = DateTime.Parse(MailBoxMessageHeader.messageInfo.task.task_reminder);
+                        try
+                        {
+                            mapiTask.ReminderTime = DateTime.Parse(MailBoxMessageHeader.messageInfo.task.task_reminder);
+                        }
+                        catch
+                        {
+                        }
                     }
                     if (!string.IsNullOrEmpty(MailBoxMessageHeader.messageInfo.task.task_start))
                     {
-                        mapiTask.StartDate = DateTime.Parse(MailBoxMessageHeader.messageInfo.task.task_start);
+                        try
+                        {
+                            mapiTask.StartDate = DateTime.Parse(MailBoxMessageHeader.messageInfo.task.task_start);
+                        }
+                        catch
+                        {
+                        }
                     }
                     if (!string.IsNullOrEmpty(MailBoxMessageHeader.messageInfo.task.task_due))
                     {
-                        mapiTask.DueDate = DateTime.Parse(MailBoxMessageHeader.messageInfo.task.task_due);
+                        try
+                        {
+                            mapiTask.DueDate = DateTime.Parse(MailBoxMessageHeader.messageInfo.task.task_due);
+                        }
+                        catch
+                        {
+                        }
                     }
                     // The task subject comes from message_subject, not from the task record.
                     if (!string.IsNullOrEmpty(MailBoxMessageHeader.message_subject))

@@ -796,7 +796,7 @@ namespace Esedb.Mailbox
                         }
                         else
                         {
-                            flag = true;
+                            flag = false;
                         }
                         if (!flag)
                         {

@@ -56,7 +56,9 @@ namespace Esedb.Mailbox
                     // Flag bits are taken from the lowest bit up: 1 marks a two-byte reference, 0
                     // a literal byte.
                     int flags = data[inPos++] & 0xFF;
-                    for (int bit = 0; bit < 8 && outPos < output.Length; bit++)
+                    // A reference needs two more input bytes and a literal one, so a stream cut
+                    // short ends decoding with the output gathered so far.
+                    for (int bit = 0; bit < 8 && outPos < output.Length && inPos + (flags & 1) < data.Length; bit++)
                     {
                         bool isReference = (flags & 1) == 1;
                         flags >>= 1;

@@ -115,8 +115,8 @@ namespace Esedb.Mailbox.Tests
             Open(data);
             loader.LoadMailboxes(root);
             loader.BuildMailboxTree();
-            // Top folders get no node of their own here; the children of yb() are lifted.
-            Assert.Equal("db(Alice(Inbox(Su" + CH.xo() + "b)),Bob(Drafts))", Tree(root));
+            // The children of yb() are lifted onto the mailbox; other top folders get their own node.
+            Assert.Equal("db(Alice(Inbox(Su" + CH.xo() + "b),Other),Bob(Drafts))", Tree(root));
             Mailbox alice = loader.Mailboxes[0];
             Assert.Equal(4, alice.FolderList.Count);
             Assert.Equal(FolderTable, Folder(alice, FolderId).table_name);
@@ -129,7 +129,7 @@ namespace Esedb.Mailbox.Tests
             loader.Mailboxes.ForEach(m => m.RootMailBoxNode.Nodes.Clear());
             loader.BuildMailboxTree();
             Assert.Same(cached, loader.MailboxFolders);
-            Assert.Equal("db(Alice(Inbox(Su" + CH.xo() + "b)),Bob)", Tree(root));
+            Assert.Equal("db(Alice(Inbox(Su" + CH.xo() + "b),Other),Bob)", Tree(root));
         }
 
         [Fact]
@@ -139,6 +139,7 @@ namespace Esedb.Mailbox.Tests
                 FolderId + "|" + Top + "|M1|Inbox|", "S1|" + FolderId + "|M1|Sub|");
             TestDb.Table(data, FolderTable, "c");
             Open(data);
+            loader.LoadLegacyMailboxTree(root);
             loader.LoadLegacyMailboxTree(root);
             Assert.Equal("db(Alice(Inbox(Sub)))", Tree(root));
             Mailbox mailbox = loader.Mailboxes.Single();
@@ -164,13 +165,13 @@ namespace Esedb.Mailbox.Tests
             Assert.Equal(CH.xl() + "AB", Folder(mailbox, "00000000000000AB").table_name);
             Assert.Equal(CH.fi(), Folder(mailbox, "S9").table_name);
 
+            // A second call rebuilds the mailboxes and their nodes from the cache, once each.
             List<MailboxFolder> cached = loader.MailboxFolders;
             cached.RemoveAll(f => f.folder_name == "Old");
-            loader.Mailboxes = null;
-            root.Nodes.Clear();
             loader.LoadFolderTree(root);
             Assert.Same(cached, loader.MailboxFolders);
             Assert.Equal("db(Alice(Inbox(Sub),Misc))", Tree(root));
+            Assert.Same(root.Nodes[0], loader.Mailboxes.Single().RootMailBoxNode);
         }
 
         [Fact]
@@ -201,7 +202,7 @@ namespace Esedb.Mailbox.Tests
             Open(data);
             loader.LoadMailboxes(root);
             loader.LoadModernFolders();
-            Assert.Equal("db(Alice(Inbox(Archive)),Bob(Sent))", Tree(root));
+            Assert.Equal("db(Alice(Inbox(Archive),Other),Bob(Sent))", Tree(root));
             MailboxFolder archive = Folder(loader.Mailboxes[0], "C1");
             Assert.Equal(new[] { "2", "M1", "M1", "Alice" }, new[] { archive.message_count, archive.table_name, archive.mailbox_id, archive.mailbox_name });
             Assert.Equal("M2", Folder(loader.Mailboxes[1], "S2").table_name);
@@ -212,6 +213,7 @@ namespace Esedb.Mailbox.Tests
         {
             Open(Db(32768, CH.wt(), Folder2013, "MB|" + Props.HEADER_EFFF + "|Alice;||", "I1|" + Top + "|Inbox||3",
                 "S1|I1|Sub||1", "N1|" + Top + "|Misc||0"));
+            loader.LoadMailboxTree(root);
             loader.LoadMailboxTree(root);
             Assert.Equal("db(Alice(Inbox(Sub),Misc))", Tree(root));
             Mailbox mailbox = loader.Mailboxes.Single();
@@ -326,7 +328,7 @@ namespace Esedb.Mailbox.Tests
             }
             Assert.Null(error);
             Assert.True(invokeRequired);
-            Assert.Equal("db(Alice(Inbox(Sub)))", Tree(root));
+            Assert.Equal("db(Alice(Inbox(Sub),Other))", Tree(root));
             Assert.Equal("legacy(Alice(Inbox(Sub),Other))", Tree(legacy));
             Assert.Same(legacy.Nodes[0], loader.Mailboxes.Single().RootMailBoxNode);
         }

@@ -175,7 +175,7 @@ namespace Esedb.Mailbox.Tests
 
             string ge = ConversionHelpers.ge();
             string head = string.Join(ge, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            string full = string.Join(ge, "Caf?", "Gr\u00fc\u00dfe", "True", "1234567890123", "-42", string.Format("{0}", 2.5), string.Format("{0}", 0.25f),
+            string full = string.Join(ge, "Caf\u00e9", "Gr\u00fc\u00dfe", "True", "1234567890123", "-42", string.Format("{0}", 2.5), string.Format("{0}", 0.25f),
                 "-7", "300", "200", string.Format("{0}", when), "65000", "4000000000", guid.ToString(), "0A1B");
             string nulls = string.Join(ge, "", "", "False", "0", "0", "0", "0", "0", "0", "", "", "", "", "", "");
             Assert.Equal(new[] { head, full, nulls, head, full, nulls }, lines);
@@ -217,6 +217,8 @@ namespace Esedb.Mailbox.Tests
             string capped = decoder.Decode(Packet(0x7FFFFFFF, LZFu, Lzfu));
             Assert.Equal(Lzfu.Length * 9, capped.Length);
             Assert.Equal(@"{\rtf1 abababab}xy", capped.TrimEnd('\0'));
+            // A stream cut short ends with the output gathered: two literals, then a reference lacking its second byte.
+            Assert.Equal("ab", decoder.Decode(Packet(100, LZFu, 0x04, 0x61, 0x62, 0x00)).TrimEnd('\0'));
             // A size with the top bit set turns negative and gives no output.
             Assert.Equal("", decoder.Decode(Packet(0x80000000, LZFu, Lzfu)));
         }

@@ -136,11 +136,14 @@ namespace Esedb.Mailbox.Tests
             // Text without ga(): a list lacking sx() is not appended.
             Row(table, ConversionHelpers.tv(), TestDb.Hex("04"), ConversionHelpers.tx(), "Gus", ConversionHelpers.ty(), "gus",
                 ConversionHelpers.uc(), Utf8("nobody"), ConversionHelpers.mn(), first);
+            // Nothing between ga() and gc(), as in a bounce: the list goes in between them.
+            Row(table, ConversionHelpers.tv(), TestDb.Hex("05"), ConversionHelpers.tx(), "Bounce" + ConversionHelpers.ga() + ConversionHelpers.gc(),
+                ConversionHelpers.ty(), "mailer", ConversionHelpers.uc(), Utf8("nobody"), ConversionHelpers.mn(), first);
             EsedbMailboxLoader loader = TestDb.Open(data);
 
             List<MailBoxMessageHeader> headers = loader.LoadMessageHeaders(Folder(FolderId, "Folder26"));
 
-            Assert.Equal(new[] { "01", "02", "03", "04" }, Ids(headers));
+            Assert.Equal(new[] { "01", "02", "03", "04", "05" }, Ids(headers));
             Assert.Equal("Bob" + ConversionHelpers.ga() + bob + ConversionHelpers.gc(), headers[0].message_from);
             Assert.Equal(DateTime.FromFileTime(first).ToString(), headers[0].message_date);
             Assert.Equal("Only suffix", headers[0].message_subject);
@@ -148,6 +151,7 @@ namespace Esedb.Mailbox.Tests
             Assert.Equal(DateTime.FromFileTime(last).ToString(), headers[1].message_date);
             Assert.Equal("Eve" + ConversionHelpers.ga() + "nobody" + ConversionHelpers.gc(), headers[2].message_from);
             Assert.Equal("Gus", headers[3].message_from);
+            Assert.Equal("Bounce" + ConversionHelpers.ga() + "nobody" + ConversionHelpers.gc(), headers[4].message_from);
         }
 
         [Fact]
@@ -294,7 +298,7 @@ namespace Esedb.Mailbox.Tests
             // Plain entries are joined with COMMA_STR, and the To header takes the merged list.
             Row(table, Props.ROW_MESSAGE_FOLDER_ID, TestDb.Hex(FolderId), Props.ROW_MESSAGE_ENTRYID, 2, Props.ROW_MESSAGE_CLASS, "IPM.Note",
                 Props.ROW_MESSAGE_TO, smtp, Props.ROW_MESSAGE_CONTENT_HW, Mime(Props.HEADER_EX, "amy@example.com"));
-            // No To header: the empty entry from the split leads, and a To header is added.
+            // No To header: the list holds only the recipients found, and a To header is added.
             Row(table, Props.ROW_MESSAGE_FOLDER_ID, TestDb.Hex(FolderId), Props.ROW_MESSAGE_ENTRYID, 3, Props.ROW_MESSAGE_CLASS, "IPM.Note",
                 Props.ROW_MESSAGE_TO, smtp);
             EsedbMailboxLoader loader = TestDb.Open(data);
@@ -307,7 +311,7 @@ namespace Esedb.Mailbox.Tests
             string merged = "amy@example.com" + Props.COMMA_STR + "bob@example.com";
             Assert.Equal(merged, headers[1].message_to);
             Assert.Equal(merged, headers[1].Header2013Info.Single(h => h.propertyName == Props.HEADER_EX).propertyValue);
-            Assert.Equal(Props.COMMA_STR + "bob@example.com", headers[2].message_to);
+            Assert.Equal("bob@example.com", headers[2].message_to);
             Assert.Equal(headers[2].message_to, headers[2].Header2013Info.Single(h => h.propertyName == Props.HEADER_EX).propertyValue);
         }
 

@@ -143,12 +143,15 @@ namespace Esedb.Mailbox.Tests
             Row(table, tv(), TestDb.Hex("E1"), la(), "W. Europe", lg(), "Room 7", lj(), "busy", lm(), Ft(Start), ly(), Ft(End));
             Row(table, tv(), TestDb.Hex("E2"), mg(), "Owner Ann", mi(), "Blue", mj(), Ft(Start), ly(), Ft(End), li(), "Write report");
             Row(table, tv(), TestDb.Hex("E3"), kc(), U("abr"), mp(), "Jane Roe", mq(), "Jane", nd(), "jane@home", ox(), "Roe Ltd", oi(), "Leeds", ni(), Ft(Start));
+            // No display-as column: the first column with a value still wins for email1, email3 and the postal code.
+            Row(table, tv(), TestDb.Hex("E4"), mv(), "max@work", nh(), "max@club", ol(), "LS1");
             EsedbMailboxLoader loader = TestDb.Open(ds);
             var appointment = new MailBoxMessageHeader { message_header_id = "E1", message_type = jy(), message_subject = "Planning" };
             var task = new MailBoxMessageHeader { message_header_id = "E2", message_type = jz(), message_subject = "ignored" };
             var contact = new MailBoxMessageHeader { message_header_id = "E3", message_type = jw() };
+            var plain = new MailBoxMessageHeader { message_header_id = "E4", message_type = jw() };
 
-            Array.ForEach(new[] { appointment, task, contact }, h => Populate(loader, h));
+            Array.ForEach(new[] { appointment, task, contact, plain }, h => Populate(loader, h));
 
             // Each field takes the first of its columns with a value; FILETIMEs show in local time.
             clsAppointment c = appointment.messageInfo.calendar;
@@ -161,6 +164,8 @@ namespace Esedb.Mailbox.Tests
             // email1 has no column value and falls back to the first recipient gathered.
             Assert.Equal(new[] { "Jane Roe", "Jane", "abr", "jane@home", "Roe Ltd", "Leeds", Local(Start) },
                 new[] { p.fullname, p.display_as, p.email1, p.email2, p.company_name, p.business_city, p.birthday });
+            p = plain.messageInfo.contact;
+            Assert.Equal(new[] { "max@work", "max@club", "LS1" }, new[] { p.email1, p.email3, p.business_postal_code });
             Assert.Null(task.messageInfo.contact);
         }
 
@@ -214,14 +219,18 @@ namespace Esedb.Mailbox.Tests
             Row(messages, Props.ROW_MESSAGE_ENTRYID, 3, qn(), U("qtMONDAYqu" + sep + "qtFRIDAYqx" + sep + "gqUTCqs"));
             Row(messages, Props.ROW_MESSAGE_ENTRYID, 4, qn(), U("DISPLAY" + hk() + re() + ij() + hk() + "JOHN SMITH" + sep
                 + rd() + " rsJOHNrt 555 1234ru rwSMITHrx sfENGINEERsg"));
+            // A task without date markers: its FILETIMEs may lie anywhere, and one from another year is left out.
+            Row(messages, Props.ROW_MESSAGE_ENTRYID, 5, qn(), new[] { Start, End, new DateTime(2024, 1, 1) }
+                .SelectMany(d => BitConverter.GetBytes(Ft(d))).Concat(new byte[40]).ToArray());
             EsedbMailboxLoader loader = TestDb.Open(ds);
             var folder = new MailboxFolder { table_name = "101" };
             var marked = new MailBoxMessageHeader { message_header_id = "1", message_type = jy(), message_subject = "Planning" };
             var scanned = new MailBoxMessageHeader { message_header_id = "2", message_type = ql(), message_date = "2021-06-01 12:00:00" };
             var task = new MailBoxMessageHeader { message_header_id = "3", message_type = jz(), message_subject = "Report", message_from = "Ann" };
             var contact = new MailBoxMessageHeader { message_header_id = "4", message_type = jw(), message_subject = "John" };
+            var scannedTask = new MailBoxMessageHeader { message_header_id = "5", message_type = jz(), message_date = "2021-06-01 12:00:00" };
 
-            Array.ForEach(new[] { marked, scanned, task, contact }, h => loader.ImportMessage(h, folder));
+            Array.ForEach(new[] { marked, scanned, task, contact, scannedTask }, h => loader.ImportMessage(h, folder));
 
             clsAppointment c = marked.messageInfo.calendar;
             Assert.Equal(new[] { "ROOM 7", "2021-03-04 09:00", "2021-03-04 10:30", "W. EUROPE", "Planning", qm() },
@@ -230,20 +239,23 @@ namespace Esedb.Mailbox.Tests
             Assert.Equal(new[] { "HALL", Start.ToString(), End.ToString() }, new[] { c.appointment_location, c.appointment_start, c.appointment_end });
             clsTask t = task.messageInfo.task;
             Assert.Equal(new[] { "MONDAY", "FRIDAY", "UTC", "Report", "Ann" }, new[] { t.task_start, t.task_due, t.task_timezone, t.task_subject, t.task_owner });
+            t = scannedTask.messageInfo.task;
+            Assert.Equal(new[] { Start.ToString(), End.ToString() }, new[] { t.task_start, t.task_due });
             clsContact p = contact.messageInfo.contact;
             Assert.Equal(new[] { "JOHN SMITH", "JOHN SMITH", "John", "JOHN", "SMITH", "555 1234", "ENGINEER" },
                 new[] { p.fullname, p.display_as, p.subject, p.first_name, p.last_name, p.home_phone, p.job_title });
         }
 
         [Fact]
-        public void Attachments_OutsideTempDirectoryAreRefusedAndExistingFilesOverwritten()
+        public void Attachments_OutsideTempDirectoryAreRefusedExistingFilesOverwrittenAndSameNamesKept()
         {
             string outside = Path.Combine(TestDb.TempFolder(), "abs.txt");
             DataSet ds = Modern(out DataTable messages, out DataTable attachments);
-            Row(messages, Props.ROW_MESSAGE_ENTRYID, 9, qk(), Records("4154543030303031", "4154543030303032", "4154543030303033"));
+            Row(messages, Props.ROW_MESSAGE_ENTRYID, 9, qk(), Records("4154543030303031", "4154543030303032", "4154543030303033", "4154543030303034"));
             Row(attachments, tk(), TestDb.Hex("4154543030303031"), tl(), "../escape.txt", tm(), U("up"));
             Row(attachments, tk(), TestDb.Hex("4154543030303032"), tl(), outside, tm(), U("rooted"));
             Row(attachments, tk(), TestDb.Hex("4154543030303033"), tl(), "notes.txt", tm(), U("new notes"));
+            Row(attachments, tk(), TestDb.Hex("4154543030303034"), tl(), "notes.txt", tm(), U("more notes"));
             EsedbMailboxLoader loader = TestDb.Open(ds);
             Directory.CreateDirectory(loader.TempDirectory);
             File.WriteAllText(Path.Combine(loader.TempDirectory, "notes.txt"), "old notes that were longer");
@@ -253,11 +265,13 @@ namespace Esedb.Mailbox.Tests
 
             List<clsAttachment> files = header.messageInfo.message_attachments;
             // The path is recorded even where nothing was written.
-            Assert.Equal(new[] { Path.Combine(loader.TempDirectory, "../escape.txt"), outside, Path.Combine(loader.TempDirectory, "notes.txt") },
-                files.Select(f => f.attachment_filepath));
+            // A second attachment of the same name is kept beside the first, under its id.
+            Assert.Equal(new[] { Path.Combine(loader.TempDirectory, "../escape.txt"), outside, Path.Combine(loader.TempDirectory, "notes.txt"),
+                Path.Combine(loader.TempDirectory, "4154543030303034_notes.txt") }, files.Select(f => f.attachment_filepath));
             Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(loader.TempDirectory), "escape.txt")));
             Assert.False(File.Exists(outside));
             Assert.Equal("new notes", File.ReadAllText(files[2].attachment_filepath));
+            Assert.Equal("more notes", File.ReadAllText(files[3].attachment_filepath));
         }
 
         [Fact]

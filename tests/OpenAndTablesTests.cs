@@ -284,7 +284,7 @@ namespace Esedb.Mailbox.Tests
             Assert.Equal(new[]
             {
                 "True", "1234567890123", "-42", 2.5.ToString(), 0.25f.ToString(), "-7", "300", "200", date.ToString(),
-                "65000", "4000000000", guid.ToString(), "0AFF00", "Caf?", "Caf\u00e9 \u4e2d", ConversionHelpers.abg(), "",
+                "65000", "4000000000", guid.ToString(), "0AFF00", "Caf\u00e9", "Caf\u00e9 \u4e2d", ConversionHelpers.abg(), "",
             }, names.Select(n => Get(rows[0], n)));
             // Empty fields: the signed numbers and Bit read as zero or false, the rest as no text.
             Assert.Equal(new[] { "False", "0", "0", "0", "0", "0", "0", "", "", "", "", "", "", "", "", "False", "0" },
