@@ -506,8 +506,6 @@ namespace Esedb.Mailbox
 
                                         List<string> dts = new List<string>();
 
-                                        int loop_count = col_body_data_3.Length / 2;
-
                                         // As in the appointment branch, the whole hex text is
                                         // scanned from its start, one byte at a time.
                                         string small_array2 = col_body_data_3;

@@ -51,13 +51,7 @@ namespace Esedb.Mailbox
                                     // so a stored absolute name would escape TempDirectory.
                                     // IsPathInsideDirectory below catches that case and ".." names
                                     // alike.
-                                    string filePath = Path.Combine(this.TempDirectory, fileName);
-                                    // A name an earlier attachment of this message already took
-                                    // gets the attachment id in front, so both files are kept.
-                                    if (attachments.Exists(x => x.attachment_filepath == filePath))
-                                    {
-                                        filePath = Path.Combine(this.TempDirectory, attachment.attachment_id + "_" + fileName);
-                                    }
+                                    string filePath = this.GetAttachmentPath(attachments, attachment, fileName);
                                     try
                                     {
                                         // Nothing is written when the data column is empty or the
@@ -117,11 +111,7 @@ namespace Esedb.Mailbox
                                 {
                                     Directory.CreateDirectory(this.TempDirectory);
                                 }
-                                string filePath = Path.Combine(this.TempDirectory, fileName);
-                                if (attachments.Exists(x => x.attachment_filepath == filePath))
-                                {
-                                    filePath = Path.Combine(this.TempDirectory, attachment.attachment_id + "_" + fileName);
-                                }
+                                string filePath = this.GetAttachmentPath(attachments, attachment, fileName);
                                 try
                                 {
                                     if (!string.IsNullOrEmpty(hexString) && IsPathInsideDirectory(this.TempDirectory, filePath))
@@ -172,11 +162,7 @@ namespace Esedb.Mailbox
                                 {
                                     Directory.CreateDirectory(this.TempDirectory);
                                 }
-                                string filePath = Path.Combine(this.TempDirectory, fileName);
-                                if (attachments.Exists(x => x.attachment_filepath == filePath))
-                                {
-                                    filePath = Path.Combine(this.TempDirectory, attachment.attachment_id + "_" + fileName);
-                                }
+                                string filePath = this.GetAttachmentPath(attachments, attachment, fileName);
                                 try
                                 {
                                     if (!string.IsNullOrEmpty(hexString) && IsPathInsideDirectory(this.TempDirectory, filePath))
@@ -201,6 +187,20 @@ namespace Esedb.Mailbox
                     }
                 }
             }
+        }
+        /// <summary>
+        /// The path an attachment is saved under in TempDirectory. A name that an earlier
+        /// attachment of the same list already took gets the attachment id in front, so both
+        /// files are kept.
+        /// </summary>
+        private string GetAttachmentPath(List<clsAttachment> attachments, clsAttachment attachment, string fileName)
+        {
+            string filePath = Path.Combine(this.TempDirectory, fileName);
+            if (attachments.Exists(x => x.attachment_filepath == filePath))
+            {
+                filePath = Path.Combine(this.TempDirectory, attachment.attachment_id + "_" + fileName);
+            }
+            return filePath;
         }
         /// <summary>
         /// True only when path resolves to a location strictly under directory.
