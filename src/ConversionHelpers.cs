@@ -4,7 +4,7 @@ namespace a
     /// The stand-in string table (see README). Each accessor returns its own name, a key that
     /// stands for a hidden string. Where a use in the code works for one form only, the key
     /// takes that form (empty, a plain format, or its own letters as hex digits), and the
-    /// comment names the line that forces it. acb() is the compressed-RTF preset dictionary
+    /// comment names the use that forces it. acb() is the compressed-RTF preset dictionary
     /// from the published [MS-OXRTFCP] specification.
     /// </summary>
     public static class ConversionHelpers
@@ -13,9 +13,9 @@ namespace a
         public static string abg() { return "abg"; }
         public static string abh() { return "abh"; }
         public static string abi() { return "abi"; }
-        public static string abj() { return "{0}{1}"; } // string.Format(abj(), column.Name, flag): EsedbMailboxLoader.6.cs:653
+        public static string abj() { return "{0}{1}"; } // string.Format(abj(), column.Name, flag): EsedbMailboxLoader.TableRows.cs
         public static string abk() { return "abk"; }
-        public static string abl() { return "{0}"; } // string.Format(abl(), v): EsedbMailboxLoader.7.cs:94
+        public static string abl() { return "{0}"; } // string.Format(abl(), v): EsedbMailboxLoader.TablesAndTextHelpers.cs
         public static string abm() { return "abm"; }
         public static string abn() { return "abn"; }
         public static string abo() { return "abo"; }
@@ -30,10 +30,10 @@ namespace a
         public static string abx() { return "abx"; }
         public static string aby() { return "aby"; }
         public static string abz() { return "abz"; }
-        public static string aca() { return "{0:X2}"; } // AppendFormat(aca(), num2), read back as hex in HexToUtf8(BytesToHex(nullable)): EsedbMailboxLoader.6.cs:967
-        // The [MS-OXRTFCP] preset dictionary (207 ASCII bytes), loaded by MailboxDecoder.cs:13.
+        public static string aca() { return "{0:X2}"; } // AppendFormat(aca(), num2), read back as hex in HexToUtf8(BytesToHex(nullable)): EsedbMailboxLoader.TableRows.cs
+        // The [MS-OXRTFCP] preset dictionary (207 ASCII bytes), loaded by MailboxDecoder.cs.
         public static string acb() { return @"{\rtf1\ansi\mac\deff0\deftab720{\fonttbl;}{\f0\fnil \froman \fswiss \fmodern \fscript \fdecor MS Sans SerifSymbolArialTimes New RomanCourier{\colortbl\red0\green0\blue0" + "\r\n" + @"\par \pard\plain\f0\fs20\b\i\u\tab\tx"; }
-        public static string fi() { return ""; } // result = fi(), then IsNullOrEmpty(result): EsedbMailboxLoader.7.cs:492
+        public static string fi() { return ""; } // result = fi(), then IsNullOrEmpty(result): EsedbMailboxLoader.TablesAndTextHelpers.cs
         public static string fj() { return "fj"; }
         public static string fk() { return "fk"; }
         public static string fl() { return "fl"; }
@@ -253,7 +253,7 @@ namespace a
         public static string qw() { return "qw"; }
         public static string qx() { return "qx"; }
         public static string qy() { return "qy"; }
-        public static string qz() { return "717A"; } // FilterEvenCharsToBytes(qz()): EsedbMailboxLoader.3.cs:1078; also hex text at EsedbMailboxLoader.3.cs:577
+        public static string qz() { return "717A"; } // FilterEvenCharsToBytes(qz()): EsedbMailboxLoader.ImportMessage.cs; also hex text in the same file
         public static string ra() { return "ra"; }
         public static string rb() { return "rb"; }
         public static string rc() { return "rc"; }
@@ -272,44 +272,44 @@ namespace a
         public static string rp() { return "rp"; }
         public static string rq() { return "rq"; }
         public static string rr() { return "rr"; }
-        public static string rs() { return "7273"; } // FilterEvenCharsToBytes(rs()): EsedbMailboxLoader.3.cs:699
-        public static string rt() { return "7274"; } // FilterEvenCharsToBytes(rt()): EsedbMailboxLoader.3.cs:700
-        public static string ru() { return "7275"; } // FilterEvenCharsToBytes(ru()): EsedbMailboxLoader.3.cs:712
-        public static string rv() { return "7276"; } // FilterEvenCharsToBytes(rv()): EsedbMailboxLoader.3.cs:740
-        public static string rw() { return "7277"; } // FilterEvenCharsToBytes(rw()): EsedbMailboxLoader.3.cs:753
-        public static string rx() { return "7278"; } // FilterEvenCharsToBytes(rx()): EsedbMailboxLoader.3.cs:779
-        public static string ry() { return "7279"; } // FilterEvenCharsToBytes(ry()): EsedbMailboxLoader.3.cs:825
-        public static string rz() { return "727A"; } // FilterEvenCharsToBytes(rz()): EsedbMailboxLoader.3.cs:842
-        public static string sa() { return "7361"; } // FilterEvenCharsToBytes(sa()): EsedbMailboxLoader.3.cs:858
-        public static string sb() { return "7362"; } // FilterEvenCharsToBytes(sb()): EsedbMailboxLoader.3.cs:871
-        public static string sc() { return "7363"; } // FilterEvenCharsToBytes(sc()): EsedbMailboxLoader.3.cs:884
-        public static string sd() { return "7364"; } // FilterEvenCharsToBytes(sd()): EsedbMailboxLoader.3.cs:944
+        public static string rs() { return "7273"; } // FilterEvenCharsToBytes(rs()): EsedbMailboxLoader.ImportMessage.cs
+        public static string rt() { return "7274"; } // FilterEvenCharsToBytes(rt()): EsedbMailboxLoader.ImportMessage.cs
+        public static string ru() { return "7275"; } // FilterEvenCharsToBytes(ru()): EsedbMailboxLoader.ImportMessage.cs
+        public static string rv() { return "7276"; } // FilterEvenCharsToBytes(rv()): EsedbMailboxLoader.ImportMessage.cs
+        public static string rw() { return "7277"; } // FilterEvenCharsToBytes(rw()): EsedbMailboxLoader.ImportMessage.cs
+        public static string rx() { return "7278"; } // FilterEvenCharsToBytes(rx()): EsedbMailboxLoader.ImportMessage.cs
+        public static string ry() { return "7279"; } // FilterEvenCharsToBytes(ry()): EsedbMailboxLoader.ImportMessage.cs
+        public static string rz() { return "727A"; } // FilterEvenCharsToBytes(rz()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sa() { return "7361"; } // FilterEvenCharsToBytes(sa()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sb() { return "7362"; } // FilterEvenCharsToBytes(sb()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sc() { return "7363"; } // FilterEvenCharsToBytes(sc()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sd() { return "7364"; } // FilterEvenCharsToBytes(sd()): EsedbMailboxLoader.ImportMessage.cs
         public static string se() { return "se"; }
-        public static string sf() { return "7366"; } // FilterEvenCharsToBytes(sf()): EsedbMailboxLoader.3.cs:987
-        public static string sg() { return "7367"; } // FilterEvenCharsToBytes(sg()): EsedbMailboxLoader.3.cs:988
-        public static string sh() { return "7368"; } // FilterEvenCharsToBytes(sh()): EsedbMailboxLoader.3.cs:1000
-        public static string si() { return "7369"; } // FilterEvenCharsToBytes(si()): EsedbMailboxLoader.3.cs:1001
-        public static string sj() { return "736A"; } // FilterEvenCharsToBytes(sj()): EsedbMailboxLoader.3.cs:1013
-        public static string sk() { return "736B"; } // FilterEvenCharsToBytes(sk()): EsedbMailboxLoader.3.cs:1029
-        public static string sl() { return "736C"; } // FilterEvenCharsToBytes(sl()): EsedbMailboxLoader.3.cs:1042
-        public static string sm() { return "736D"; } // FilterEvenCharsToBytes(sm()): EsedbMailboxLoader.3.cs:1055
-        public static string sn() { return "736E"; } // FilterEvenCharsToBytes(sn()): EsedbMailboxLoader.3.cs:1068
-        public static string so() { return "736F"; } // FilterEvenCharsToBytes(so()): EsedbMailboxLoader.3.cs:1069
-        public static string sp() { return "7370"; } // FilterEvenCharsToBytes(sp()): EsedbMailboxLoader.3.cs:1079
-        public static string sq() { return "7371"; } // FilterEvenCharsToBytes(sq()): EsedbMailboxLoader.3.cs:1087
+        public static string sf() { return "7366"; } // FilterEvenCharsToBytes(sf()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sg() { return "7367"; } // FilterEvenCharsToBytes(sg()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sh() { return "7368"; } // FilterEvenCharsToBytes(sh()): EsedbMailboxLoader.ImportMessage.cs
+        public static string si() { return "7369"; } // FilterEvenCharsToBytes(si()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sj() { return "736A"; } // FilterEvenCharsToBytes(sj()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sk() { return "736B"; } // FilterEvenCharsToBytes(sk()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sl() { return "736C"; } // FilterEvenCharsToBytes(sl()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sm() { return "736D"; } // FilterEvenCharsToBytes(sm()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sn() { return "736E"; } // FilterEvenCharsToBytes(sn()): EsedbMailboxLoader.ImportMessage.cs
+        public static string so() { return "736F"; } // FilterEvenCharsToBytes(so()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sp() { return "7370"; } // FilterEvenCharsToBytes(sp()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sq() { return "7371"; } // FilterEvenCharsToBytes(sq()): EsedbMailboxLoader.ImportMessage.cs
         public static string sr() { return "sr"; }
         public static string ss() { return "ss"; }
-        public static string st() { return "7374"; } // FilterEvenCharsToBytes(st()): EsedbMailboxLoader.3.cs:1104
+        public static string st() { return "7374"; } // FilterEvenCharsToBytes(st()): EsedbMailboxLoader.ImportMessage.cs
         public static string su() { return "su"; }
-        public static string sv() { return "7376"; } // FilterEvenCharsToBytes(sv()): EsedbMailboxLoader.3.cs:1114
-        public static string sw() { return "7377"; } // FilterEvenCharsToBytes(sw()): EsedbMailboxLoader.3.cs:1154
+        public static string sv() { return "7376"; } // FilterEvenCharsToBytes(sv()): EsedbMailboxLoader.ImportMessage.cs
+        public static string sw() { return "7377"; } // FilterEvenCharsToBytes(sw()): EsedbMailboxLoader.ImportMessage.cs
         public static string sx() { return "sx"; }
         public static string sy() { return "sy"; }
-        public static string sz() { return "737A"; } // FilterEvenCharsToBytes(sz()): EsedbMailboxLoader.3.cs:1351
-        public static string ta() { return "7461"; } // FilterEvenCharsToBytes(ta()): EsedbMailboxLoader.3.cs:1352
-        public static string tb() { return "7462"; } // FilterEvenCharsToBytes(tb()): EsedbMailboxLoader.3.cs:1381
-        public static string tc() { return "7463"; } // FilterEvenCharsToBytes(tc()): EsedbMailboxLoader.3.cs:1416
-        public static string td() { return "7464"; } // FilterEvenCharsToBytes(td()): EsedbMailboxLoader.3.cs:1605
+        public static string sz() { return "737A"; } // FilterEvenCharsToBytes(sz()): EsedbMailboxLoader.ImportMessage.cs
+        public static string ta() { return "7461"; } // FilterEvenCharsToBytes(ta()): EsedbMailboxLoader.ImportMessage.cs
+        public static string tb() { return "7462"; } // FilterEvenCharsToBytes(tb()): EsedbMailboxLoader.ImportMessage.cs
+        public static string tc() { return "7463"; } // FilterEvenCharsToBytes(tc()): EsedbMailboxLoader.ImportMessage.cs
+        public static string td() { return "7464"; } // FilterEvenCharsToBytes(td()): EsedbMailboxLoader.ImportMessage.cs
         public static string te() { return "te"; }
         public static string tf() { return "tf"; }
         public static string tg() { return "tg"; }
@@ -325,7 +325,7 @@ namespace a
         public static string tq() { return "tq"; }
         public static string tr() { return "tr"; }
         public static string ts() { return "ts"; }
-        public static string tt() { return "{0}"; } // string.Format(tt(), value): EsedbMailboxLoader.6.cs:52
+        public static string tt() { return "{0}"; } // string.Format(tt(), value): EsedbMailboxLoader.TableRows.cs
         public static string tu() { return "tu"; }
         public static string tv() { return "tv"; }
         public static string tw() { return "tw"; }

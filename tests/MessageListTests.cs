@@ -306,7 +306,7 @@ namespace Esedb.Mailbox.Tests
             List<MailBoxMessageHeader> headers = loader.ListFolderMessages(Folder(FolderId, "101"));
 
             Assert.Equal(new[] { "1", "2", "3" }, Ids(headers));
-            // The last character of the appended separator is cut (EsedbMailboxLoader.5.cs:161).
+            // The last character of the appended separator is cut (ExtractAddresses, EsedbMailboxLoader.MessageLists.cs).
             Assert.Equal("Amy <amy@example.com>" + Props.COMMA_STR.Substring(0, Props.COMMA_STR.Length - 1), headers[0].message_to);
             string merged = "amy@example.com" + Props.COMMA_STR + "bob@example.com";
             Assert.Equal(merged, headers[1].message_to);
