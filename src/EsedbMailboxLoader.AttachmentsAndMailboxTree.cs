@@ -902,7 +902,7 @@ namespace Esedb.Mailbox
                 {
                     while (enumerator.MoveNext())
                     {
-                        EsedbMailboxLoader.MailboxLoadContext3 loadContext = new EsedbMailboxLoader.MailboxLoadContext3();
+                        EsedbMailboxLoader.MailboxRootNodeContext loadContext = new EsedbMailboxLoader.MailboxRootNodeContext();
                         loadContext.Context = treeContext;
                         loadContext.TargetMailbox = enumerator.Current;
                         string mailbox_id = loadContext.TargetMailbox.mailbox_id;
@@ -1081,7 +1081,7 @@ namespace Esedb.Mailbox
                 {
                     while (enumerator.MoveNext())
                     {
-                        EsedbMailboxLoader.MailboxLoadContext3 mailboxContext = new EsedbMailboxLoader.MailboxLoadContext3();
+                        EsedbMailboxLoader.MailboxRootNodeContext mailboxContext = new EsedbMailboxLoader.MailboxRootNodeContext();
                         mailboxContext.Context = treeContext;
                         mailboxContext.TargetMailbox = enumerator.Current;
                         string mailbox_id = mailboxContext.TargetMailbox.mailbox_id;

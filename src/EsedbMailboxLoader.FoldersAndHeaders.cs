@@ -1099,12 +1099,12 @@ namespace Esedb.Mailbox
         }
 
         /// <summary>
-        /// function for extract value of mail attachment
+        /// function to add the sender values found in the sender column's text to the headers
         /// </summary>
-        /// <param name="emailContents">MIME plain-text header content</param>
-        /// <param name="mHeaderInfo">list of MIME headers</param>
-        /// <returns>name of attachment filename</returns>
-        private string AddDistinct(string emailContents, System.Collections.Generic.List<vsplclsapi.MimeHeader> mHeaderInfo)
+        /// <param name="emailContents">sender column text</param>
+        /// <param name="headers">list of MIME headers</param>
+        /// <returns>the last value extracted</returns>
+        private string AddSenderHeaders(string emailContents, System.Collections.Generic.List<vsplclsapi.MimeHeader> headers)
         {
             string result = a.ConversionHelpers.fi();
             try
@@ -1163,7 +1163,7 @@ namespace Esedb.Mailbox
                                                         // must not be null. Values from the gm and ij
                                                         // markers share the zh property name, and values
                                                         // from ik use zi.
-                                                        mHeaderInfo.Add(item);
+                                                        headers.Add(item);
                                                     }
                                                     result = this.ExtractBetween(text3, a.ConversionHelpers.ij(), a.ConversionHelpers.re());
                                                     if (!string.IsNullOrEmpty(result))
@@ -1173,7 +1173,7 @@ namespace Esedb.Mailbox
                                                             propertyName = a.ConversionHelpers.zh(),
                                                             propertyValue = result
                                                         };
-                                                        mHeaderInfo.Add(item2);
+                                                        headers.Add(item2);
                                                     }
                                                     result = this.ExtractBetween(text3, a.ConversionHelpers.ik(), a.ConversionHelpers.re());
                                                     if (!string.IsNullOrEmpty(result))
@@ -1183,7 +1183,7 @@ namespace Esedb.Mailbox
                                                             propertyName = a.ConversionHelpers.zi(),
                                                             propertyValue = result
                                                         };
-                                                        mHeaderInfo.Add(item3);
+                                                        headers.Add(item3);
                                                     }
                                                 }
                                             }
@@ -1202,22 +1202,22 @@ namespace Esedb.Mailbox
         }
 
         /// <summary>
-        /// function to check mailbox name already exists or not
+        /// function to add a value to the list unless it is already there
         /// </summary>
-        /// <param name="newMailboxName">mailbox to be search for</param>
-        /// <param name="mailboxList">searching folder list</param>
+        /// <param name="value">value to be search for</param>
+        /// <param name="values">searching list</param>
         /// <returns></returns>
-        private System.Collections.Generic.List<string> AddDistinct(string newMailboxName, System.Collections.Generic.List<string> mailboxList)
+        private System.Collections.Generic.List<string> AddDistinct(string value, System.Collections.Generic.List<string> values)
         {
             bool flag = false;
-            using (System.Collections.Generic.List<string>.Enumerator enumerator = mailboxList.GetEnumerator())
+            using (System.Collections.Generic.List<string>.Enumerator enumerator = values.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     string text = enumerator.Current;
                     // This is an ordinal, case-sensitive comparison, so names differing only in
                     // case are both kept.
-                    if (text == newMailboxName)
+                    if (text == value)
                     {
                         flag = true;
                         break;
@@ -1228,24 +1228,24 @@ namespace Esedb.Mailbox
             {
                 // The caller's list is changed in place, and that same list is returned. It must
                 // not be null.
-                mailboxList.Add(newMailboxName);
+                values.Add(value);
             }
-            return mailboxList;
+            return values;
         }
 
         /// <summary>
-        /// function to replace invalid file name characters in a mailbox name
+        /// function to replace invalid file name characters in a mailbox or folder name
         /// </summary>
-        /// <param name="Mailbox_FILE_NAME"></param>
+        /// <param name="name">name to be cleaned</param>
         /// <returns></returns>
-        public string SanitizeFileName(string Mailbox_FILE_NAME)
+        public string SanitizeFileName(string name)
         {
-            char[] invalidPathChars = System.IO.Path.GetInvalidFileNameChars();
+            char[] invalidFileNameChars = System.IO.Path.GetInvalidFileNameChars();
             // Splitting on every invalid file-name character and joining with xo() replaces each
             // such character with xo(). For example "a/b" becomes "a", then xo(), then "b".
             // Consecutive invalid characters give consecutive xo() values. The set includes
             // control characters such as '\0'. A null name throws.
-            return string.Join(a.ConversionHelpers.xo(), Mailbox_FILE_NAME.Split(invalidPathChars));
+            return string.Join(a.ConversionHelpers.xo(), name.Split(invalidFileNameChars));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Esedb.Mailbox
         private string ExtractAddresses(string evemail, List<MimeHeader> MessageHeaders)
         {
             string ToemailSpecial = Props.NO_STRING;
-            string partPropertyName_from = ExtractAttachmentsByTable(MessageHeaders, Props.HEADER_EX);
+            string partPropertyName_from = GetHeaderValue(MessageHeaders, Props.HEADER_EX);
             bool updateExisting = false;
             // With no existing HEADER_EX value, the result is appended as a new header. Otherwise
             // an existing header is overwritten instead.
@@ -355,18 +355,18 @@ namespace Esedb.Mailbox
                                             string strMessageContent = GetRowValue(Props.ROW_MESSAGE_CONTENT_HW, rows);
                                             strMessageContent = HexToUtf8(strMessageContent);
                                             List<MimeHeader> MimeHeaderInfo = ParseMimeHeaders(strMessageContent, rowMessage_type);
-                                            strSenderName = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_FROM);
-                                            strMessageSubject = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_SUBJECT);
-                                            strMessageTo = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_EX);
-                                            strMessageCc = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_CONTENT_TYPE);
-                                            strMessageBcc = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_CREATED_DATE);
+                                            strSenderName = GetHeaderValue(MimeHeaderInfo, Props.HEADER_FROM);
+                                            strMessageSubject = GetHeaderValue(MimeHeaderInfo, Props.HEADER_SUBJECT);
+                                            strMessageTo = GetHeaderValue(MimeHeaderInfo, Props.HEADER_EX);
+                                            strMessageCc = GetHeaderValue(MimeHeaderInfo, Props.HEADER_CONTENT_TYPE);
+                                            strMessageBcc = GetHeaderValue(MimeHeaderInfo, Props.HEADER_CREATED_DATE);
                                             if (string.IsNullOrEmpty(strSenderName))
                                             {
                                                 // Falls back to the raw sender column. It is passed
                                                 // together with the header list, and HEADER_FROM is
                                                 // read again afterwards.
-                                                AddDistinct(rowMessage_from, MimeHeaderInfo);
-                                                strSenderName = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_FROM);
+                                                AddSenderHeaders(rowMessage_from, MimeHeaderInfo);
+                                                strSenderName = GetHeaderValue(MimeHeaderInfo, Props.HEADER_FROM);
                                             }
                                             if (string.IsNullOrEmpty(strMessageSubject))
                                             { 
@@ -374,7 +374,7 @@ namespace Esedb.Mailbox
                                                 // result equal to the sender name came from that
                                                 // same text, so it is cleared.
                                                 ExtractHeaderText(rowMessage_from, MimeHeaderInfo);
-                                                strMessageSubject = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_SUBJECT);
+                                                strMessageSubject = GetHeaderValue(MimeHeaderInfo, Props.HEADER_SUBJECT);
                                                 if (strMessageSubject == strSenderName)
                                                 {
                                                     strMessageSubject = Props.NO_STRING;
@@ -396,7 +396,7 @@ namespace Esedb.Mailbox
                                             strMessageTo = ExtractAddresses(rowMessage_to, MimeHeaderInfo);
                                             if (string.IsNullOrEmpty(strMessageTo) && !string.IsNullOrEmpty(rowMessage_to))
                                             {
-                                                strMessageTo = ExtractAttachmentsByTable(MimeHeaderInfo, Props.HEADER_EX);
+                                                strMessageTo = GetHeaderValue(MimeHeaderInfo, Props.HEADER_EX);
                                             }
                                             if (!string.IsNullOrEmpty(rowTransport_Headers))
                                             {
@@ -750,7 +750,7 @@ namespace Esedb.Mailbox
             {
                 foreach (vsplclsapi.Mailbox mailbox in Mailboxes)
                 {
-                    var mbox = new MailboxLoadContext3();
+                    var mbox = new MailboxRootNodeContext();
                     mbox.Context = nv;
                     mbox.TargetMailbox = mailbox;
                     string MailboxId = mbox.TargetMailbox.mailbox_id;

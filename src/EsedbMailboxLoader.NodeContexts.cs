@@ -157,7 +157,7 @@ namespace Esedb.Mailbox
             public TreeNode ParentNode;
         }
 
-        private sealed class MailboxLoadContext3
+        private sealed class MailboxRootNodeContext
         {
             public vsplclsapi.Mailbox TargetMailbox;
             public MailboxParentHolder Context;

@@ -140,7 +140,7 @@ namespace Esedb.Mailbox
                         ExportTableToFile(this.Session, this.DatabaseId, sql, a.ConversionHelpers.po(), header.message_header_id, a.ConversionHelpers.pn());
                         if (edr != null)
                         {
-                            // Values below are taken from this row set through AddDistinct, one
+                            // Values below are taken from this row set through GetRowValue, one
                             // column name at a time.
                             List<Hashtable> hts = edr.Rows;
                             if (hts != null)
@@ -184,7 +184,7 @@ namespace Esedb.Mailbox
                                                                 // lstTo is passed in so the check sees every address
                                                                 // gathered so far, including those from earlier
                                                                 // lines and earlier columns.
-                                                                if (!string.IsNullOrEmpty(ff) && !ExtractAttachmentsByTable(lstTo, ff))
+                                                                if (!string.IsNullOrEmpty(ff) && !ContainsAddress(lstTo, ff))
                                                                 {
                                                                     // The match is done on a lower-cased copy, but the
                                                                     // replacements below act on the original ff. Only
@@ -238,7 +238,7 @@ namespace Esedb.Mailbox
                                                             {
                                                                 foreach (var ff in li)
                                                                 {
-                                                                    if (!string.IsNullOrEmpty(ff) && !ExtractAttachmentsByTable(lstTo, ff))
+                                                                    if (!string.IsNullOrEmpty(ff) && !ContainsAddress(lstTo, ff))
                                                                     {
                                                                         if (ff.ToLower().Contains(a.ConversionHelpers.kl()))
                                                                         {
@@ -286,7 +286,7 @@ namespace Esedb.Mailbox
                                                             {
                                                                 foreach (var ff in li)
                                                                 {
-                                                                    if (!string.IsNullOrEmpty(ff) && !ExtractAttachmentsByTable(lstTo, ff))
+                                                                    if (!string.IsNullOrEmpty(ff) && !ContainsAddress(lstTo, ff))
                                                                     {
                                                                         if (ff.ToLower().Contains(a.ConversionHelpers.kl()))
                                                                         {

@@ -431,7 +431,7 @@ namespace Esedb.Mailbox
 
         #region public functions
 
-        static bool ExtractAttachmentsByTable(List<string> addresses, string address)
+        static bool ContainsAddress(List<string> addresses, string address)
         {
             bool boo = false;
             if (address.ToLower().Contains( a.ConversionHelpers.kl()))
@@ -702,7 +702,7 @@ namespace Esedb.Mailbox
         /// This returns the value of the first header whose trimmed name equals the trimmed name,
         /// or fi() if none matches. A null propertyName throws.
         /// </summary>
-        static string ExtractAttachmentsByTable(List<MimeHeader> headers, string name)
+        static string GetHeaderValue(List<MimeHeader> headers, string name)
         {
             string value= a.ConversionHelpers.fi();
 

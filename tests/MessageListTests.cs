@@ -268,7 +268,7 @@ namespace Esedb.Mailbox.Tests
         {
             DataSet data = TestDb.New(32768);
             DataTable table = Table2013(data, "101", true);
-            // No From or Subject header: From comes from AddDistinct on the sender column, the
+            // No From or Subject header: From comes from AddSenderHeaders on the sender column, the
             // subject from its <title> through ExtractHeaderText, with "RE: " removed.
             string sender = ConversionHelpers.gb() + ConversionHelpers.gd() + ConversionHelpers.gm() + "alice@example.com" + ConversionHelpers.re()
                 + "\0" + "<html><title>RE: Plans</title>";
