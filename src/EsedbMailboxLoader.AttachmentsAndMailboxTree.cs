@@ -221,7 +221,7 @@ namespace Esedb.Mailbox
             return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
         }
         /// <summary>
-        /// Chooses the header reader by DatabaseVersion. A version matching none of the listed
+        /// Chooses the header reader by SystemPath. A version matching none of the listed
         /// values gives an empty list.
         /// </summary>
         public List<MailBoxMessageHeader> GetMessageHeaders(MailboxFolder folder, Mailbox mailbox)
@@ -654,7 +654,7 @@ namespace Esedb.Mailbox
         }
         /// <summary>
         /// Returns the name of the first mailbox with this id. When none matches and
-        /// ExchangeVersion equals fp(), vv() is used instead.
+        /// LogDirectory equals fp(), vv() is used instead.
         /// </summary>
         public string GetMailboxName(string mailboxId)
         {

@@ -10,32 +10,32 @@ namespace Esedb.Mailbox
 {
     public partial class EsedbMailboxLoader
     {
-        private string ExtractAddresses(string evemail, List<MimeHeader> MessageHeaders)
+        private string ExtractAddresses(string recipientText, List<MimeHeader> MessageHeaders)
         {
             string ToemailSpecial = Props.NO_STRING;
-            string partPropertyName_from = GetHeaderValue(MessageHeaders, Props.HEADER_EX);
-            bool updateExisting = false;
+            string existingTo = GetHeaderValue(MessageHeaders, Props.HEADER_EX);
+            bool addNewHeader = false;
             // With no existing HEADER_EX value, the result is appended as a new header. Otherwise
             // an existing header is overwritten instead.
-            if (string.IsNullOrEmpty(partPropertyName_from))
+            if (string.IsNullOrEmpty(existingTo))
             {
-                updateExisting = true;
+                addNewHeader = true;
             }
             List<string> Emails = new List<string>();
             // Empty entries are dropped, so a missing header adds no stray separator to the
             // joined list.
-            foreach (string strFrom in partPropertyName_from.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string address in existingTo.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                Emails.Add(strFrom);
+                Emails.Add(address);
             }
             // Any exception here is swallowed. Addresses gathered before it stay in Emails and are
             // still used below.
             try
             {
                
-                if (!string.IsNullOrEmpty(evemail))
+                if (!string.IsNullOrEmpty(recipientText))
                 {
-                    foreach (string tosplit in evemail.Split(new string[] { Props.EMAIL_ADDRESS_SEPARATOR, Props.HEADER_EFF }, StringSplitOptions.None))
+                    foreach (string tosplit in recipientText.Split(new string[] { Props.EMAIL_ADDRESS_SEPARATOR, Props.HEADER_EFF }, StringSplitOptions.None))
                     {
                         // A piece holding EMAIL_SKIP_MARKER is dropped whole. Only pieces holding
                         // AT_SYM are split further.
@@ -160,7 +160,7 @@ namespace Esedb.Mailbox
                         // last kept entry. It assumes COMMA_STR is one character long.
                         ToemailSpecial = ToemailSpecial.Substring(0, ToemailSpecial.Length - 1);
                     }
-                    if (updateExisting)
+                    if (addNewHeader)
                     {
                         var v = new MimeHeader();
                         v.propertyName = Props.HEADER_EX;
@@ -194,16 +194,16 @@ namespace Esedb.Mailbox
         /// MessageHeaders as HEADER_SUBJECT and returned. Exceptions are swallowed, and whatever
         /// strSubject holds at that point is returned.
         /// </summary>
-        private string ExtractHeaderText(string subject, List<MimeHeader> MessageHeaders)
+        private string ExtractHeaderText(string text, List<MimeHeader> MessageHeaders)
         {
             string strSubject = Props.NO_STRING;
             try
             {
-                if (!string.IsNullOrEmpty(subject))
+                if (!string.IsNullOrEmpty(text))
                 {
-                    subject = NormalizeNulNewlines(subject);
-                    subject = subject.Replace(Props.STRING_SEMICOLON, Props.NO_STRING);
-                    foreach (string str in subject.Split(new string[] { Props.BACK_SLASH_RN }, StringSplitOptions.RemoveEmptyEntries))
+                    text = NormalizeNulNewlines(text);
+                    text = text.Replace(Props.STRING_SEMICOLON, Props.NO_STRING);
+                    foreach (string str in text.Split(new string[] { Props.BACK_SLASH_RN }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         // Once a subject is found, the remaining lines are skipped. The break
                         // further down leaves only the inner loop, so this check is what stops the
@@ -478,7 +478,7 @@ namespace Esedb.Mailbox
                 string strTable = Props.NO_STRING;
                 Esedb_table_info tableInfo = null;
                 // For S_2010_VERSION, the folder's table_name is part of the table name. Otherwise
-                // the base table name is used and table_name goes to FindOrOpenTable as a separate
+                // the base table name is used and table_name goes to GetTableInfo as a separate
                 // argument.
                 if (SourcePath == Props.S_2010_VERSION)
                 {
@@ -623,7 +623,6 @@ namespace Esedb.Mailbox
                                         MessageHeaderInfo.message_hasattachment = strMessage_hasattachment;
                                         MessageHeaderInfo.message_subject = strMessageSubject;
                                         MessageHeaderInfo.message_date = strMessageDate;
-                                        // short_body is filled only in this method.
                                         MessageHeaderInfo.short_body = strBodyShort;
                                         MessageHeaderList.Add(MessageHeaderInfo);
                                     }
@@ -638,13 +637,13 @@ namespace Esedb.Mailbox
 
         /// <summary>
         /// Builds the folder list from the FOLDERS table on the first call and derives mailboxes
-        /// from it. It then adds one root node per mailbox under tnNode, with that mailbox's
+        /// from it. It then adds one root node per mailbox under rootNode, with that mailbox's
         /// folders below it.
         /// </summary>
-        public void LoadFolderTree(System.Windows.Forms.TreeNode tnNode)
+        public void LoadFolderTree(System.Windows.Forms.TreeNode rootNode)
         {
-            MailboxParentHolder nv = new MailboxParentHolder();
-            nv.ParentNode = tnNode;
+            MailboxParentHolder treeContext = new MailboxParentHolder();
+            treeContext.ParentNode = rootNode;
             // MailboxFolders is filled only on the first call. Later calls reuse the cached list
             // and only rebuild mailboxes and nodes from it.
             if (MailboxFolders == null)
@@ -667,7 +666,7 @@ namespace Esedb.Mailbox
                                 {
                                     string FolderId = GetRowValue(Props.HEADER_EFBB, rows);
                                     string ParentFolderId = GetRowValue(Props.HEADER_PARENT_FOLDER_ID, rows);
-                                    string MessageName = GetRowValue(Props.DISPLAY_NAME, rows);
+                                    string folderName = GetRowValue(Props.DISPLAY_NAME, rows);
                                     string MailboxId = GetRowValue(Props.MAILBOX_NUMBER, rows);
                                     string FolderClass = GetRowValue(Props.FOLDER_TYPE, rows);
                                     string MailboxName = GetMailboxName(MailboxId);
@@ -680,8 +679,8 @@ namespace Esedb.Mailbox
                                     }
                                     if (FolderId != null)
                                     {
-                                        string strMsgFolderId7 = Props.NO_STRING;
-                                        string strMsgFolderIda = Props.NO_STRING;
+                                        string firstPart = Props.NO_STRING;
+                                        string secondPart = Props.NO_STRING;
                                         // FolderId is read as hex text. The first eight characters
                                         // have their trailing zeros trimmed before parsing, so the
                                         // number comes from the trimmed digits and not from all
@@ -694,40 +693,40 @@ namespace Esedb.Mailbox
                                         {
                                             if (FolderId.Length >= 8)
                                             {
-                                                strMsgFolderId7 = FolderId.Substring(0, 8);
-                                                strMsgFolderId7 = strMsgFolderId7.TrimEnd('0');
-                                                if (!string.IsNullOrEmpty(strMsgFolderId7))
+                                                firstPart = FolderId.Substring(0, 8);
+                                                firstPart = firstPart.TrimEnd('0');
+                                                if (!string.IsNullOrEmpty(firstPart))
                                                 {
                                                     // With HexNumber, eight digits are read as a 32-bit
                                                     // pattern, so a value with the top bit set comes out
                                                     // negative: "FFFFFFFF" gives "-1". Text that is not
                                                     // hex throws, and nothing in this method catches it.
-                                                    strMsgFolderId7 = int.Parse(strMsgFolderId7, System.Globalization.NumberStyles.HexNumber).ToString();
+                                                    firstPart = int.Parse(firstPart, System.Globalization.NumberStyles.HexNumber).ToString();
                                                 }
                                             }
                                             if (FolderId.Length >= 16)
                                             {
-                                                strMsgFolderIda = FolderId.Substring(8, 8);
-                                                strMsgFolderIda = strMsgFolderIda.TrimStart('0');
+                                                secondPart = FolderId.Substring(8, 8);
+                                                secondPart = secondPart.TrimStart('0');
                                             }
-                                            table_name = strMsgFolderId7 + Props.UNDER_SCORE + strMsgFolderIda;
+                                            table_name = firstPart + Props.UNDER_SCORE + secondPart;
                                         }
                                     }
                                     // These tokens are stripped before SanitizeFileName runs on
                                     // the folder name.
-                                    MessageName = MessageName.Replace(Props.DOUBLE_A_SYMBOL, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.GT_STRING, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.LESS_THAN_STR, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.HEADER_EFFS, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.DOUBLE_AT_SYMBOL, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.DOUBLE_AMP, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.DOUBLE_DOWNARROW, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.BACK_QUOTES, Props.NO_STRING);
-                                    MessageName = MessageName.Replace(Props.HTML_HTTP_SYMBOL, Props.NO_STRING);
-                                    MessageName = SanitizeFileName(MessageName);
+                                    folderName = folderName.Replace(Props.DOUBLE_A_SYMBOL, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.GT_STRING, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.LESS_THAN_STR, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.HEADER_EFFS, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.DOUBLE_AT_SYMBOL, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.DOUBLE_AMP, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.DOUBLE_DOWNARROW, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.BACK_QUOTES, Props.NO_STRING);
+                                    folderName = folderName.Replace(Props.HTML_HTTP_SYMBOL, Props.NO_STRING);
+                                    folderName = SanitizeFileName(folderName);
                                     folder.folder_id = FolderId;
                                     folder.parent_folder_id = ParentFolderId;
-                                    folder.folder_name = MessageName;
+                                    folder.folder_name = folderName;
                                     folder.mailbox_id = MailboxId;
                                     folder.mailbox_name = MailboxName;
                                     folder.folder_class = FolderClass;
@@ -751,7 +750,7 @@ namespace Esedb.Mailbox
                 foreach (vsplclsapi.Mailbox mailbox in Mailboxes)
                 {
                     var mbox = new MailboxRootNodeContext();
-                    mbox.Context = nv;
+                    mbox.Context = treeContext;
                     mbox.TargetMailbox = mailbox;
                     string MailboxId = mbox.TargetMailbox.mailbox_id;
                     // Tree nodes belong to the UI thread. Invoke runs EnsureRootNode there and
@@ -829,7 +828,7 @@ namespace Esedb.Mailbox
         /// its parent id is one of the four listed values or empty. There is no duplicate check, so
         /// every qualifying call adds a new entry. Exceptions are swallowed.
         /// </summary>
-        private void AddMailbox(string mailboxid, string parentfolderid, string messagename)
+        private void AddMailbox(string mailboxid, string parentfolderid, string folderName)
         {
             if (Mailboxes == null)
             {
@@ -837,7 +836,7 @@ namespace Esedb.Mailbox
             }
             try
             {
-                if ((!(messagename == Props.ROOT_MAILBOX_STR_ENTRY)) && (!(messagename == Props.ROOT_MAILBOX_STR)) && (!(messagename == Props.ROOT_MAILBOX_STR_EN)))
+                if ((!(folderName == Props.ROOT_MAILBOX_STR_ENTRY)) && (!(folderName == Props.ROOT_MAILBOX_STR)) && (!(folderName == Props.ROOT_MAILBOX_STR_EN)))
                 {
                     if (
                         (parentfolderid == Props.HEADER_EFEE) ||
@@ -847,11 +846,11 @@ namespace Esedb.Mailbox
                         (parentfolderid == Props.NO_STRING)
                         )
                     {
-                        messagename = messagename.Replace(Props.STRING_SEMICOLON, Props.NO_STRING);
+                        folderName = folderName.Replace(Props.STRING_SEMICOLON, Props.NO_STRING);
                         vsplclsapi.Mailbox mb = new vsplclsapi.Mailbox();
                         mb.mailbox_id = mailboxid;
-                        messagename = SanitizeFileName(messagename);
-                        mb.mailbox_name = messagename;
+                        folderName = SanitizeFileName(folderName);
+                        mb.mailbox_name = folderName;
                         Mailboxes.Add(mb);
                     }
                 }
@@ -927,71 +926,71 @@ namespace Esedb.Mailbox
                 psi.ErrorDialog = false;
                 psi.CreateNoWindow = true;
                 psi.RedirectStandardOutput = true;
-                string fsize = Props.NO_STRING;
-                System.Diagnostics.Process Pyge = System.Diagnostics.Process.Start(psi);
-                System.IO.StreamReader PygeOutput = Pyge.StandardOutput;
-                string newline;
+                string value = Props.NO_STRING;
+                System.Diagnostics.Process process = System.Diagnostics.Process.Start(psi);
+                System.IO.StreamReader output = process.StandardOutput;
+                string line;
                 // ReadLine returns null at end of stream, so this loop runs until the tool closes
                 // its output.
                 do
                 {
-                    newline = PygeOutput.ReadLine();
-                    if (newline != null && newline.Contains(Props.PYG_FILE_SIZE))
+                    line = output.ReadLine();
+                    if (line != null && line.Contains(Props.PYG_FILE_SIZE))
                     {
-                        int lstipos = newline.LastIndexOf(Props.HEADER_EFFS);
+                        int lstipos = line.LastIndexOf(Props.HEADER_EFFS);
                         // When HEADER_EFFS is absent, LastIndexOf gives -1 and the whole line is
                         // taken. Text that is not a whole number makes Convert.ToInt32 throw, and
                         // that line is then ignored.
-                        fsize = newline.Substring(lstipos + 1);
-                        fsize = fsize.Trim();
+                        value = line.Substring(lstipos + 1);
+                        value = value.Trim();
                         try
                         {
-                            this.PageSize = Convert.ToInt32(fsize);
+                            this.PageSize = Convert.ToInt32(value);
                         }
                         catch
                         {
                         }
                     }
-                    if (newline != null && newline.Contains(Props.PYG_SCHEMA_VER))
+                    if (line != null && line.Contains(Props.PYG_SCHEMA_VER))
                     {
-                        int lstipos = newline.LastIndexOf(Props.HEADER_EFFS);
-                        fsize = newline.Substring(lstipos + 1);
-                        fsize = fsize.Trim();
+                        int lstipos = line.LastIndexOf(Props.HEADER_EFFS);
+                        value = line.Substring(lstipos + 1);
+                        value = value.Trim();
                         try
                         {
-                            this.SourcePath = fsize;
+                            this.SourcePath = value;
                         }
                         catch
                         {
                         }
                     }
                 }
-                while (PygeOutput != null && newline != null);
-                if (PygeOutput != null)
+                while (output != null && line != null);
+                if (output != null)
                 {
-                    PygeOutput.Close();
-                    PygeOutput.Dispose();
+                    output.Close();
+                    output.Dispose();
                 }
                 try
                 {
                     // Kill throws if the process has already exited; that exception is ignored.
-                    Pyge.Kill();
+                    process.Kill();
                 }
                 catch
                 {
                 }
-                Pyge.Dispose();
+                process.Dispose();
             }
             catch
             {
             }
         }
         /// <summary>
-        /// Reads one record: the first index entry equal to the key built from parentfolder, with
-        /// one Hashtable per requested column. Returns null when no entry matches. In both
-        /// branches, filter is also used as the index name.
+        /// Reads one record: the first index entry equal to the key built from keyValue, with
+        /// one Hashtable per requested column. Returns null when no entry matches. indexName
+        /// names the index, and for FILTER_DAMAGED the key is an integer.
         /// </summary>
-        public Esedb_Data_Rows ReadTableRows(string strTable, List<ColumnInfo> columns, bool header2013, string filter, string parentfolder)
+        public Esedb_Data_Rows ReadTableRows(string strTable, List<ColumnInfo> columns, bool header2013, string indexName, string keyValue)
         {
             Esedb_Data_Rows dataRows = null;
             using (Table tabl = new Table(Session,
@@ -1000,7 +999,7 @@ namespace Esedb.Mailbox
                 OpenTableGrbit.ReadOnly))
             {
                 List<Hashtable> allRows = null;
-                if (filter == Props.FILTER_DAMAGED)
+                if (indexName == Props.FILTER_DAMAGED)
                 {
                     // For FILTER_DAMAGED the key is a 32-bit integer, so that index's key column
                     // must be 32-bit. Text that does not parse gives 0. Larger values are
@@ -1009,20 +1008,20 @@ namespace Esedb.Mailbox
                     long damagedLValue = 0;
                     try
                     {
-                        damagedLValue = System.Convert.ToInt64(parentfolder);
+                        damagedLValue = System.Convert.ToInt64(keyValue);
                     }
                     catch
                     {
                     }
                     int damagedINTValue = (int)damagedLValue;
-                    Api.JetSetCurrentIndex(Session, tabl, filter);
+                    Api.JetSetCurrentIndex(Session, tabl, indexName);
                     Api.MakeKey(Session, tabl, damagedINTValue, MakeKeyGrbit.NewKey);
                 }
                 else
                 {
-                    // Otherwise parentfolder is hex text turned into a byte key.
-                    byte[] value = HexToBytes(parentfolder);
-                    Api.JetSetCurrentIndex(Session, tabl, filter);
+                    // Otherwise keyValue is hex text turned into a byte key.
+                    byte[] value = HexToBytes(keyValue);
+                    Api.JetSetCurrentIndex(Session, tabl, indexName);
                     Api.MakeKey(Session, tabl, value, MakeKeyGrbit.NewKey);
                 }
                 // SeekEQ lands on the first entry equal to the key. Columns are read at that
