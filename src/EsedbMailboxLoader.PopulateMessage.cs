@@ -85,7 +85,7 @@ namespace Esedb.Mailbox
             string location = a.ConversionHelpers.fi();
             string startTime = a.ConversionHelpers.fi();
             string endTime = a.ConversionHelpers.fi();
-            vsplclsapi.Mime mm = null;
+            vsplclsapi.Mime mime = null;
             // lstTo holds recipients from the column path. It is used again for the contact e-mail
             // fallback.
             List<String> lstTo = new List<String>();
@@ -94,55 +94,56 @@ namespace Esedb.Mailbox
             vsplclsapi.ESEmessageInfo messageObj = new vsplclsapi.ESEmessageInfo();
             if (header != null)
             {
-                string sql = a.ConversionHelpers.fi();
-                Esedb_table_info ett = null;
+                string tableName = a.ConversionHelpers.fi();
+                Esedb_table_info tableInfo = null;
 
-                // The table is looked up in one of two ways, depending on bq(). One joins the
-                // prefix and the folder table name into a single name; the other passes them
-                // separately. When header is non-null, folder must be non-null.
+                // The table is looked up in one of two ways, depending on whether LogDirectory
+                // equals fp(). One joins the prefix and the folder table name into a single name;
+                // the other passes them separately. When header is non-null, folder must be
+                // non-null.
                 if (this.LogDirectory == a.ConversionHelpers.fp())
                 {
-                    sql = (a.ConversionHelpers.pm() + folder.table_name);
-                    ett = GetTableInfo(sql, a.ConversionHelpers.fi());
+                    tableName = (a.ConversionHelpers.pm() + folder.table_name);
+                    tableInfo = GetTableInfo(tableName, a.ConversionHelpers.fi());
                 }
                 else
                 {
-                    ett = GetTableInfo(a.ConversionHelpers.pm(), folder.table_name);
+                    tableInfo = GetTableInfo(a.ConversionHelpers.pm(), folder.table_name);
                 }
 
                 // If no table is found, nothing is read. messageObj is still attached to the
                 // header at the end, with all fields unset.
-                if (ett != null)
+                if (tableInfo != null)
                 {
-                    // sql is reset to the name of the table actually opened. Every later read, the
+                    // tableName is reset to the name of the table actually opened. Every later read, the
                     // export and the attachment extraction use this name, not the string built
                     // above.
-                    sql = ett.Table_Name;
-                    List<ColumnInfo> lsttci = null;
+                    tableName = tableInfo.Table_Name;
+                    List<ColumnInfo> columns = null;
                     // message_type is lower-cased before comparing, so it must not be null. Any
                     // type not matched here uses the same column list as the first branch.
                     if (header.message_type.ToLower() == a.ConversionHelpers.ju())
-                        lsttci = GetTableColumnInfos(sql, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN.Split(','));
+                        columns = GetTableColumnInfos(tableName, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN.Split(','));
                     else if (header.message_type.ToLower() == a.ConversionHelpers.jw())
-                        lsttci = GetTableColumnInfos(sql, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN_CONTACT.Split(','));
+                        columns = GetTableColumnInfos(tableName, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN_CONTACT.Split(','));
                     else if (header.message_type.ToLower() == a.ConversionHelpers.jy())
-                        lsttci = GetTableColumnInfos(sql, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN_APPOINTMENT.Split(','));
+                        columns = GetTableColumnInfos(tableName, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN_APPOINTMENT.Split(','));
                     else if (header.message_type.ToLower() == a.ConversionHelpers.jz())
-                        lsttci = GetTableColumnInfos(sql, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN_TASK.Split(','));
+                        columns = GetTableColumnInfos(tableName, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN_TASK.Split(','));
                     else
-                        lsttci = GetTableColumnInfos(sql, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN.Split(','));
+                        columns = GetTableColumnInfos(tableName, vsplclsapi.DatabaseHeaderInfo.MESSAGE_20032007_COLUMN.Split(','));
 
-                    if (lsttci != null)
+                    if (columns != null)
                     {
                         // Only rows for this message's header id are read. The export below writes
                         // the same rows to a file even when the read returns null.
-                        Esedb_Data_Rows edr = ReadTableRows(sql, lsttci, true, a.ConversionHelpers.pn(), header.message_header_id);
-                        ExportTableToFile(this.Session, this.DatabaseId, sql, a.ConversionHelpers.po(), header.message_header_id, a.ConversionHelpers.pn());
-                        if (edr != null)
+                        Esedb_Data_Rows dataRows = ReadTableRows(tableName, columns, true, a.ConversionHelpers.pn(), header.message_header_id);
+                        ExportTableToFile(this.Session, this.DatabaseId, tableName, a.ConversionHelpers.po(), header.message_header_id, a.ConversionHelpers.pn());
+                        if (dataRows != null)
                         {
                             // Values below are taken from this row set through GetRowValue, one
                             // column name at a time.
-                            List<Hashtable> hts = edr.Rows;
+                            List<Hashtable> hts = dataRows.Rows;
                             if (hts != null)
                             {
                                 // This first column decides the whole path. If it gives a value,
@@ -326,31 +327,31 @@ namespace Esedb.Mailbox
                                     // message_emlPath therefore shows the content of the most
                                     // recently loaded message only until the next message is
                                     // loaded.
-                                    string tmepFile = this.TempDirectory + a.ConversionHelpers.kp();
+                                    string tempFile = this.TempDirectory + a.ConversionHelpers.kp();
 
-                                    if (System.IO.File.Exists(tmepFile))
+                                    if (System.IO.File.Exists(tempFile))
                                     {
-                                        System.IO.File.Delete(tmepFile);
+                                        System.IO.File.Delete(tempFile);
                                     }
                                     // The stored value is written as it is, with no hex decoding,
                                     // unlike the recipient columns. File.WriteAllText writes it as
                                     // UTF-8.
-                                    System.IO.File.WriteAllText(tmepFile, ss);
-                                    // mm stays null unless this path is taken. In that case
+                                    System.IO.File.WriteAllText(tempFile, ss);
+                                    // mime stays null unless this path is taken. In that case
                                     // message_emlPath and the MIME message are left unset.
-                                    mm = vsplclsapi.Mime.Parse(tmepFile);
-                                    if (mm != null)
+                                    mime = vsplclsapi.Mime.Parse(tempFile);
+                                    if (mime != null)
                                     {
-                                        header.message_emlPath = tmepFile;
-                                        messageObj.MimeMessage = mm;
+                                        header.message_emlPath = tempFile;
+                                        messageObj.MimeMessage = mime;
                                         // Each address field in the header is overwritten only
                                         // when the parsed message carries that header.
-                                        if (mm.MainEntity.To != null)
-                                            header.message_to = mm.MainEntity.To.ToAddressListString();
-                                        if (mm.MainEntity.Cc != null)
-                                            header.message_cc = mm.MainEntity.Cc.ToAddressListString();
-                                        if (mm.MainEntity.Bcc != null)
-                                            header.message_bcc = mm.MainEntity.Bcc.ToAddressListString();
+                                        if (mime.MainEntity.To != null)
+                                            header.message_to = mime.MainEntity.To.ToAddressListString();
+                                        if (mime.MainEntity.Cc != null)
+                                            header.message_cc = mime.MainEntity.Cc.ToAddressListString();
+                                        if (mime.MainEntity.Bcc != null)
+                                            header.message_bcc = mime.MainEntity.Bcc.ToAddressListString();
                                     }
                                 }
                                 // All three bodies are first stored in their raw column form. Only
@@ -391,26 +392,26 @@ namespace Esedb.Mailbox
                                     attachmentIds = attachmentIds.Replace(a.ConversionHelpers.kw(), a.ConversionHelpers.ge());
 
                                     attachmentIds = attachmentIds.Replace(a.ConversionHelpers.kx(), a.ConversionHelpers.ky());
-                                    string[] aa = attachmentIds.Split(',');
-                                    List<clsAttachment> cyy = new List<clsAttachment>();
+                                    string[] tokens = attachmentIds.Split(',');
+                                    List<clsAttachment> attachments = new List<clsAttachment>();
 
-                                    foreach (var a11 in aa)
+                                    foreach (var token in tokens)
                                     {
                                         // Tokens shorter than 16 characters are dropped, and
                                         // longer ones keep only their first 16. For example, a
                                         // 20-character token keeps characters 0 to 15, while a
                                         // 10-character token is skipped.
-                                        if (!string.IsNullOrEmpty(a11) && a11.Length >= 16)
+                                        if (!string.IsNullOrEmpty(token) && token.Length >= 16)
                                         {
-                                            clsAttachment cy = new clsAttachment();
-                                            cy.attachment_id = a11.Substring(0, 16);
-                                            cyy.Add(cy);
+                                            clsAttachment attachment = new clsAttachment();
+                                            attachment.attachment_id = token.Substring(0, 16);
+                                            attachments.Add(attachment);
                                         }
                                     }
                                     // The list is assigned even when no token qualifies. An empty
                                     // but non-null list still reaches the attachment extraction
                                     // below.
-                                    messageObj.message_attachments = cyy;
+                                    messageObj.message_attachments = attachments;
                                 }
 
                                 // Each appointment field is tried across its columns in fixed
@@ -792,11 +793,11 @@ namespace Esedb.Mailbox
                                     messageObj.contact = cc;
                                 }
                                 // This extraction runs for every message type, after the
-                                // type-specific fields are filled. It relies on sql holding the
-                                // table name taken from ett at the start.
+                                // type-specific fields are filled. It relies on tableName holding the
+                                // table name taken from tableInfo at the start.
                                 if (messageObj.message_attachments != null)
                                 {
-                                    ExtractAttachmentsByTable((messageObj.message_attachments), sql);
+                                    ExtractAttachmentsByTable(messageObj.message_attachments, tableName);
                                 }
 
                             }
