@@ -25,12 +25,11 @@ namespace Esedb.Mailbox
         public void ImportMessage(MailBoxMessageHeader header, MailboxFolder folder)
         {
             string bodyData = null ;
-            // These locals are shared by the appointment, task and contact branches. Each is
-            // filled only while it is still null or empty, so the first value found sticks and
-            // later segments cannot replace it.
+            // These locals are shared by the appointment, task and contact branches. The time
+            // zone, location and dates are filled only while still empty, so the first value
+            // found sticks and later segments cannot replace it.
             string attachmentData = ConversionHelpers.fi() ;
             string contactName = ConversionHelpers.fi() ;
-            string subject = ConversionHelpers.fi() ;
             string timeZone = ConversionHelpers.fi() ;
             string location = ConversionHelpers.fi() ;
             string startDate = ConversionHelpers.fi() ;
@@ -41,24 +40,24 @@ namespace Esedb.Mailbox
             ESEmessageInfo messageInfo = new ESEmessageInfo();
             if (header != null)
             {
-                List<ColumnInfo> columns2 = null;
+                List<ColumnInfo> columns = null;
 
                 // The table name is the qd() prefix followed by the folder's own table_name.
-                string tblnm = ConversionHelpers.qd() + folder.table_name;
+                string tableName = ConversionHelpers.qd() + folder.table_name;
 
                 // A table that cannot be found or opened leaves messageInfo unfilled. The returned
                 // handle is only tested here, not kept.
-                if (GetTableInfo(tblnm, ConversionHelpers.fi()) != null)
+                if (GetTableInfo(tableName, ConversionHelpers.fi()) != null)
                 {
 
                     // Columns come from the comma-separated MESSAGE_2013_2016_2019_COLUMN list. A
                     // null result skips all reading.
-                    columns2 = GetTableColumnInfos(tblnm, DatabaseHeaderInfo.MESSAGE_2013_2016_2019_COLUMN.Split(','));
-                    if (columns2 != null)
+                    columns = GetTableColumnInfos(tableName, DatabaseHeaderInfo.MESSAGE_2013_2016_2019_COLUMN.Split(','));
+                    if (columns != null)
                     {
                         // The read is keyed on header.message_header_id, passed together with qe()
                         // and the true flag to ReadTableRows.
-                        Esedb_Data_Rows rows = ReadTableRows(tblnm, columns2, true, ConversionHelpers.qe(), header.message_header_id);
+                        Esedb_Data_Rows rows = ReadTableRows(tableName, columns, true, ConversionHelpers.qe(), header.message_header_id);
 
                         if (rows != null)
                         {
@@ -67,19 +66,19 @@ namespace Esedb.Mailbox
                             if (r_rows != null)
                             {
 
-                                // msg_type selects how bodyData is decoded below. The body column
+                                // bodyFormat selects how bodyData is decoded below. The body column
                                 // is handed to HexToUtf8 or DecodeDocumentText, never used raw.
-                                string msg_type = GetRowValue(ConversionHelpers.qf(), r_rows);
+                                string bodyFormat = GetRowValue(ConversionHelpers.qf(), r_rows);
                                 bodyData = GetRowValue(ConversionHelpers.qg(), r_rows);
 
                                 // Exactly one of html_body, rtf_body or txt_body is set. Any
-                                // msg_type that matches neither qh() nor qi() is treated as plain
+                                // bodyFormat that matches neither qh() nor qi() is treated as plain
                                 // text.
-                                if (msg_type == ConversionHelpers.qh())
+                                if (bodyFormat == ConversionHelpers.qh())
                                 {
                                     messageInfo.html_body = HexToUtf8(bodyData);
                                 }
-                                else if (msg_type == ConversionHelpers.qi())
+                                else if (bodyFormat == ConversionHelpers.qi())
                                 {
                                     // RTF goes through DecodeDocumentText instead of HexToUtf8, so
                                     // its stored form is not assumed to be UTF-8.
@@ -182,20 +181,19 @@ namespace Esedb.Mailbox
                                 // Both jy() and ql() types are parsed as appointments.
                                 if (header.message_type.ToLower() == ConversionHelpers.jy() || header.message_type.ToLower() == ConversionHelpers.ql())
                                 {
-                                    // message_type is rewritten here. The task and contact checks
-                                    // further down compare against qm(), not against the stored
-                                    // type.
+                                    // message_type is rewritten here, so the task and contact
+                                    // checks further down see qm(), not the stored type.
                                     header.message_type = ConversionHelpers.qm();
 
-                                    string col_body_data_3 = GetRowValue(ConversionHelpers.qn(), r_rows);
+                                    string propertyHex = GetRowValue(ConversionHelpers.qn(), r_rows);
                                     string col_body_data_4 = GetRowValue(ConversionHelpers.qo(), r_rows);
 
                                     // The property column is decoded from hex, stripped of kk(),
                                     // and split on three separators with empty pieces dropped.
                                     // Each piece is searched on its own, in stored order.
-                                    string[] sp_calendar_data = HexToUtf8(col_body_data_3).Replace(ConversionHelpers.kk(), ConversionHelpers.fi()).Split(new string[] { ConversionHelpers.gm(), ConversionHelpers.jq() ,ConversionHelpers.qp()} , StringSplitOptions.RemoveEmptyEntries);
+                                    string[] propertySegments = HexToUtf8(propertyHex).Replace(ConversionHelpers.kk(), ConversionHelpers.fi()).Split(new string[] { ConversionHelpers.gm(), ConversionHelpers.jq() ,ConversionHelpers.qp()} , StringSplitOptions.RemoveEmptyEntries);
 
-                                    foreach (string s in sp_calendar_data)
+                                    foreach (string s in propertySegments)
                                     {
 
                                         if (!string.IsNullOrEmpty(s))
@@ -233,7 +231,7 @@ namespace Esedb.Mailbox
                                                         // other match is kept as the raw extracted text.
                                                         if (startDate.Contains(ConversionHelpers.qv()))
                                                         {
-                                                            int th_count = startDate.IndexOf(ConversionHelpers.qv());
+                                                            int markerIndex = startDate.IndexOf(ConversionHelpers.qv());
                                                             int ext = 0 ;
 
                                                             // Keeps at most 8 characters before the qv() marker
@@ -242,9 +240,9 @@ namespace Esedb.Mailbox
                                                             // and a 14-character result starting at index 4.
                                                             // With the marker at index 8 or earlier, nothing is
                                                             // cut from the front.
-                                                            if (th_count > 8)
+                                                            if (markerIndex > 8)
                                                             {
-                                                                ext = th_count - 8;
+                                                                ext = markerIndex - 8;
                                                             }
                                                             // startDate already holds the trimmed text when
                                                             // ParseExact runs. A parse failure therefore leaves
@@ -256,8 +254,7 @@ namespace Esedb.Mailbox
                                                             // read as UTC and kept as UTC. ToString then formats
                                                             // with the current culture, so the stored text
                                                             // depends on the machine's regional settings.
-                                                            DateTime l_cdate = DateTime.ParseExact(startDate, ConversionHelpers.qw(), CultureInfo.InstalledUICulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
-                                                            startDate = l_cdate.ToString();
+                                                            startDate = DateTime.ParseExact(startDate, ConversionHelpers.qw(), CultureInfo.InstalledUICulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal).ToString();
                                                         }
                                                     }
 
@@ -278,12 +275,12 @@ namespace Esedb.Mailbox
                                                     {
                                                         if (endDate.Contains(ConversionHelpers.qv()))
                                                         {
-                                                            int th_count = endDate.IndexOf(ConversionHelpers.qv());
+                                                            int markerIndex = endDate.IndexOf(ConversionHelpers.qv());
                                                             int ext = 0;
 
-                                                            if (th_count > 8)
+                                                            if (markerIndex > 8)
                                                             {
-                                                                ext = th_count - 8;
+                                                                ext = markerIndex - 8;
                                                             }
                                                             // Same trimming as the start date: at most 8
                                                             // characters before qv(), and the final 2 characters
@@ -317,32 +314,30 @@ namespace Esedb.Mailbox
                                         // If message_date does not parse, both bounds stay at the
                                         // current year. The strict window below then admits no
                                         // year, and no candidate is collected.
-                                        int year_over = System.DateTime.Now.Year;
-                                        int year_before = System.DateTime.Now.Year;
+                                        int lowerYear = System.DateTime.Now.Year;
+                                        int upperYear = System.DateTime.Now.Year;
 
                                         try
                                         {
                                             int yconv = System.DateTime.Parse(header.message_date).Year;
 
-                                            // With message year Y, year_over is Y-1 and
-                                            // year_before is Y+1. Because both comparisons are
+                                            // With message year Y, lowerYear is Y-1 and
+                                            // upperYear is Y+1. Because both comparisons are
                                             // strict, only timestamps falling in year Y itself are
                                             // accepted.
-                                            year_over = yconv - 1;
-                                            year_before = yconv + 1;
+                                            lowerYear = yconv - 1;
+                                            upperYear = yconv + 1;
                                         }
                                         catch
                                         { }
 
                                         List<string> dts = new List<string>();
 
-                                        int loop_count = col_body_data_3.Length / 2;
-
                                         // Scans the raw hex text, not the decoded one, advancing 2
                                         // hex characters (one byte) at a time and reading 8 bytes
                                         // at each position. A timestamp stored at any byte offset
                                         // can be found.
-                                        string small_array2 = col_body_data_3;
+                                        string small_array2 = propertyHex;
                                         while (!string.IsNullOrEmpty(small_array2))
                                         {
                                             try
@@ -351,7 +346,7 @@ namespace Esedb.Mailbox
                                                 {
                                                     // Takes 16 hex characters at the current position.
                                                     // Only a result of exactly 8 bytes is interpreted.
-                                                    byte[] tmp2 = HexToBytes(small_array2.Substring(0, 16).ToString());
+                                                    byte[] tmp2 = HexToBytes(small_array2.Substring(0, 16));
                                                     if (tmp2.Length == 8)
                                                     {
                                                         // BitConverter reads in the machine's byte order,
@@ -363,7 +358,7 @@ namespace Esedb.Mailbox
                                                         DateTime l_date = DateTime.FromFileTimeUtc(BitConverter.ToInt64(tmp2, 0));
 
                                                         int conv_year = l_date.Year;
-                                                        if ((conv_year > year_over) && (conv_year < year_before))
+                                                        if ((conv_year > lowerYear) && (conv_year < upperYear))
                                                         {
                                                             // Stored as current-culture strings. Unrelated byte
                                                             // runs that happen to land in the accepted year are
@@ -421,13 +416,12 @@ namespace Esedb.Mailbox
 
                                     // The subject comes from the header, not from the property
                                     // data.
-                                    subject = header.message_subject;
                                     clsAppointment l_clsAppointment = new clsAppointment();
                                     l_clsAppointment.appointment_timezone = timeZone;
                                     l_clsAppointment.appointment_location = location;
                                     l_clsAppointment.appointment_start = startDate;
                                     l_clsAppointment.appointment_end = endDate;
-                                    l_clsAppointment.appointment_subject = subject;
+                                    l_clsAppointment.appointment_subject = header.message_subject;
 
                                     messageInfo.calendar = l_clsAppointment;
                                 }
@@ -439,12 +433,12 @@ namespace Esedb.Mailbox
                                 {
                                     clsTask l_clsTask = new clsTask();
 
-                                    string col_body_data_3 = GetRowValue(ConversionHelpers.qn(), r_rows);
+                                    string propertyHex = GetRowValue(ConversionHelpers.qn(), r_rows);
 
                                     // Same decoding and splitting as the appointment branch.
-                                    string[] sp_calendar_data = HexToUtf8(col_body_data_3).Replace(ConversionHelpers.kk(), ConversionHelpers.fi()).Split(new string[] { ConversionHelpers.gm(), ConversionHelpers.jq(), ConversionHelpers.qp() }, StringSplitOptions.RemoveEmptyEntries);
+                                    string[] propertySegments = HexToUtf8(propertyHex).Replace(ConversionHelpers.kk(), ConversionHelpers.fi()).Split(new string[] { ConversionHelpers.gm(), ConversionHelpers.jq(), ConversionHelpers.qp() }, StringSplitOptions.RemoveEmptyEntries);
 
-                                    foreach (string s in sp_calendar_data)
+                                    foreach (string s in propertySegments)
                                     {
 
                                         if (!string.IsNullOrEmpty(s))
@@ -489,17 +483,17 @@ namespace Esedb.Mailbox
                                     // still empty.
                                     if (string.IsNullOrEmpty(l_clsTask.task_start) && string.IsNullOrEmpty(l_clsTask.task_due))
                                     {
-                                        int year_over = System.DateTime.Now.Year;
-                                        int year_before = System.DateTime.Now.Year;
+                                        int lowerYear = System.DateTime.Now.Year;
+                                        int upperYear = System.DateTime.Now.Year;
 
                                         try
                                         {
                                             // As in the appointment branch, only timestamps in
                                             // the message's own year Y (Y-1 < year < Y+1) count.
-                                            year_over = year_before = System.DateTime.Parse(header.message_date).Year;
+                                            lowerYear = upperYear = System.DateTime.Parse(header.message_date).Year;
 
-                                            year_over = year_over - 1;
-                                            year_before = year_before + 1;
+                                            lowerYear = lowerYear - 1;
+                                            upperYear = upperYear + 1;
                                         }
                                         catch
                                         { }
@@ -508,20 +502,20 @@ namespace Esedb.Mailbox
 
                                         // As in the appointment branch, the whole hex text is
                                         // scanned from its start, one byte at a time.
-                                        string small_array2 = col_body_data_3;
+                                        string small_array2 = propertyHex;
                                         while (!string.IsNullOrEmpty(small_array2))
                                         {
                                             try
                                             {
                                                 if (small_array2.Length >= 16)
                                                 {
-                                                    byte[] tmp2 = HexToBytes(small_array2.Substring(0, 16).ToString());
+                                                    byte[] tmp2 = HexToBytes(small_array2.Substring(0, 16));
                                                     if (tmp2.Length == 8)
                                                     {
                                                         DateTime l_date = DateTime.FromFileTimeUtc(BitConverter.ToInt64(tmp2, 0));
 
                                                         int conv_year = l_date.Year;
-                                                        if ((conv_year > year_over) && (conv_year < year_before))
+                                                        if ((conv_year > lowerYear) && (conv_year < upperYear))
                                                         {
                                                             dts.Add(l_date.ToString());
                                                         }
@@ -615,13 +609,13 @@ namespace Esedb.Mailbox
                                                 // The first ij() piece becomes the display text.
                                                 // Every later piece containing hk() overwrites
                                                 // contactName, so the last one wins.
-                                                string[] sp_keyword = s.Split(new string[] { ConversionHelpers.ij()}, StringSplitOptions.RemoveEmptyEntries);
-                                                for (int t = 0; t < sp_keyword.Count(); t++)
+                                                string[] pieces = s.Split(new string[] { ConversionHelpers.ij()}, StringSplitOptions.RemoveEmptyEntries);
+                                                for (int t = 0; t < pieces.Count(); t++)
                                                 {
-                                                    string actual_data = sp_keyword[t];
+                                                    string piece = pieces[t];
                                                     if (t == 0)
                                                     {
-                                                        contact.display_as = actual_data;
+                                                        contact.display_as = piece;
 
                                                         // When the display text contains kl(), ki() and kl()
                                                         // are replaced by gb(), and gd() is appended if
@@ -650,15 +644,15 @@ namespace Esedb.Mailbox
                                                     }
                                                     else
                                                     {
-                                                        if (actual_data.Contains(ConversionHelpers.hk()))
+                                                        if (piece.Contains(ConversionHelpers.hk()))
                                                         {
                                                             // The name is taken after rf(), falling back to the
                                                             // text after hk(). Both searches use fi() as the end
                                                             // marker.
-                                                            contactName = ExtractBetween(actual_data, ConversionHelpers.rf(), ConversionHelpers.fi());
+                                                            contactName = ExtractBetween(piece, ConversionHelpers.rf(), ConversionHelpers.fi());
                                                             if (string.IsNullOrEmpty(contactName))
                                                             {
-                                                                contactName = ExtractBetween(actual_data, ConversionHelpers.hk(), ConversionHelpers.fi());
+                                                                contactName = ExtractBetween(piece, ConversionHelpers.hk(), ConversionHelpers.fi());
                                                             }
 
                                                             if (!string.IsNullOrEmpty(contactName))
@@ -1173,13 +1167,13 @@ namespace Esedb.Mailbox
                                                     // Every rc() piece after the first resets
                                                     // contactName from the text after hk(), so the last
                                                     // piece wins.
-                                                    string[] sp_keyword = s.Split(new string[] { ConversionHelpers.rc() }, StringSplitOptions.RemoveEmptyEntries);
-                                                    for (int t = 1; t < sp_keyword.Count(); t++)
+                                                    string[] pieces = s.Split(new string[] { ConversionHelpers.rc() }, StringSplitOptions.RemoveEmptyEntries);
+                                                    for (int t = 1; t < pieces.Count(); t++)
                                                     {
-                                                        string actual_data = sp_keyword[t];
-                                                        contactName = ExtractBetween(actual_data, ConversionHelpers.hk(), ConversionHelpers.fi());
-                                                        ExtractBetween(actual_data, ConversionHelpers.ij(), ConversionHelpers.jh());
-                                                        ExtractBetween(actual_data, ConversionHelpers.jh(), ConversionHelpers.rn());
+                                                        string piece = pieces[t];
+                                                        contactName = ExtractBetween(piece, ConversionHelpers.hk(), ConversionHelpers.fi());
+                                                        ExtractBetween(piece, ConversionHelpers.ij(), ConversionHelpers.jh());
+                                                        ExtractBetween(piece, ConversionHelpers.jh(), ConversionHelpers.rn());
                                                     }
                                                 }
 
