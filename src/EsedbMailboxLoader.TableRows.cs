@@ -147,11 +147,11 @@ namespace Esedb.Mailbox
                         try
                         {
 
-                            // Code page 1200 is UTF-16, the same value as JET_CP.Unicode used in
-                            // ExportTableToFile. Every other code page is decoded with its own
+                            // JET_CP.Unicode (code page 1200) is UTF-16, as in ExportTableToFile.
+                            // Every other code page is decoded with its own
                             // encoding (1252 for JET_CP.ASCII), so bytes above 0x7F keep their
                             // letters.
-                            if ((int)column.Cp == 1200)
+                            if (column.Cp == JET_CP.Unicode)
                             {
                                 encoding = Encoding.Unicode;
                             }
@@ -180,7 +180,7 @@ namespace Esedb.Mailbox
                         string str1;
                         try
                         {
-                            if ((int)column.Cp == 1200)
+                            if (column.Cp == JET_CP.Unicode)
                             {
                                 encoding1 = Encoding.Unicode;
                             }
@@ -426,7 +426,7 @@ namespace Esedb.Mailbox
                                         Esedb_Data_Rows dataRow = new Esedb_Data_Rows();
                                         rowColumns = new List<Hashtable>();
 
-                                        bool continuee = true;
+                                        bool isMatch = true;
 
                                         try
                                         {
@@ -462,7 +462,7 @@ namespace Esedb.Mailbox
                                                     // are kept.
                                                     if (currentKey != keyValue)
                                                     {
-                                                        continuee = false;
+                                                        isMatch = false;
                                                     }
 
 
@@ -482,13 +482,12 @@ namespace Esedb.Mailbox
                                         // record; the loop goes on to the next one.
                                         try
                                         {
-                                            if (continuee == true)  
+                                            if (isMatch == true)  
                                             {
                                                 foreach (ColumnInfo columnInfo in columns)
                                                 {
 
-                                                    Hashtable columnData = ReadRowColumns(columnInfo, table);
-                                                    rowColumns.Add(columnData);
+                                                    rowColumns.Add(ReadRowColumns(columnInfo, table));
                                                 }
 
                                                 dataRow.Rows = rowColumns;
@@ -534,8 +533,7 @@ namespace Esedb.Mailbox
 
                                         foreach (ColumnInfo columnInfo in columns)
                                         {
-                                            Hashtable columnData = ReadRowColumns(columnInfo, table);
-                                            rowColumns.Add(columnData);
+                                            rowColumns.Add(ReadRowColumns(columnInfo, table));
                                         }
 
                                         dataRow.Rows = rowColumns;
@@ -870,8 +868,8 @@ namespace Esedb.Mailbox
                                                         // raw bytes are written as hex.
                                                         if (SystemPath == a.ConversionHelpers.ft())
                                                         {
-                                                            byte[] nullable7 = Api.RetrieveColumn(Session, table, columnid);
-                                                            values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, BytesToHex(nullable7)));                                                            
+                                                            byte[] bytes = Api.RetrieveColumn(Session, table, columnid);
+                                                            values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, BytesToHex(bytes)));                                                            
 
                                                         }
                                                         else
@@ -959,14 +957,14 @@ namespace Esedb.Mailbox
 
                                                     try
                                                     {
-                                                        byte[] nullable = Api.RetrieveColumn(Session, table, columnid);
+                                                        byte[] bytes = Api.RetrieveColumn(Session, table, columnid);
 
                                                         // Unlike ReadRowColumns, which writes the hex text,
                                                         // this case converts the bytes to hex and then
                                                         // through HexToUtf8. For the same column the text
                                                         // written to the file can therefore differ from the
                                                         // text ReadTableRows2 returns.
-                                                        values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, HexToUtf8(BytesToHex(nullable))));
+                                                        values.Add(string.Format(a.ConversionHelpers.abj(), column.Name, HexToUtf8(BytesToHex(bytes))));
 
 
                                                         break;
@@ -986,8 +984,7 @@ namespace Esedb.Mailbox
                                     // One line per column, in table column order. For example,
                                     // three columns give three lines, and WriteLine adds a newline
                                     // after the last one.
-                                    string join = string.Join(Environment.NewLine, values.ToArray());
-                                    writer.WriteLine(join);
+                                    writer.WriteLine(string.Join(Environment.NewLine, values.ToArray()));
 
                                 }
                                 catch 

@@ -259,8 +259,7 @@ namespace Esedb.Mailbox
                                     }
                                 }
 
-                                var colData = string.Join(separator, colvalues.ToArray());
-                                writer.WriteLine(colData);
+                                writer.WriteLine(string.Join(separator, colvalues.ToArray()));
                             }
                             //Continue to next row
                             catch
@@ -285,8 +284,6 @@ namespace Esedb.Mailbox
                 writer?.Close();
             }
         }
-
-        #region GetMailboxes
 
         public List<Esedb_table_info> ListTables()
         {
@@ -427,13 +424,9 @@ namespace Esedb.Mailbox
             return list;
         }
 
-        #endregion
-
-        #region public functions
-
         static bool ContainsAddress(List<string> addresses, string address)
         {
-            bool boo = false;
+            bool found = false;
             if (address.ToLower().Contains( a.ConversionHelpers.kl()))
             {
                 string[] ary;
@@ -446,10 +439,10 @@ namespace Esedb.Mailbox
             {
                 if (aa == address)
                 {
-                    boo = true;
+                    found = true;
                 }
             }
-            return boo;
+            return found;
         }
 
         static List<string> ExtractUniqueMatches(string text)
@@ -482,7 +475,6 @@ namespace Esedb.Mailbox
             Regex reg = new Regex( a.ConversionHelpers.abs());
             return reg.IsMatch(address) && ! address.EndsWith( a.ConversionHelpers.sy());
         }
-        #region EmailMethods
 
         /// <summary>
         /// The hex conversion runs outside any try, so odd-length or non-hex input throws to the
@@ -539,23 +531,23 @@ namespace Esedb.Mailbox
             {
                 if (!string.IsNullOrEmpty(content))
                 {
-                    string tempRTFPath = Path.Combine(Path.GetTempPath(),  a.ConversionHelpers.fj());
-                    string tempHTMLPath = Path.Combine(Path.GetTempPath(),  a.ConversionHelpers.fk());
+                    string outputPath = Path.Combine(Path.GetTempPath(),  a.ConversionHelpers.fj());
+                    string inputPath = Path.Combine(Path.GetTempPath(),  a.ConversionHelpers.fk());
 
-                    File.WriteAllText(tempHTMLPath, content);
+                    File.WriteAllText(inputPath, content);
 
-                    if (File.Exists(tempHTMLPath))
+                    if (File.Exists(inputPath))
                     {
-                        // Loading HTML to the document.
-                        Aspose.Words.Document doc = new Aspose.Words.Document(tempHTMLPath);
+                        // Loading the input into the document.
+                        Aspose.Words.Document doc = new Aspose.Words.Document(inputPath);
 
                         // Save the document in text format.
-                        doc.Save(tempRTFPath, Aspose.Words.SaveFormat.Text);
+                        doc.Save(outputPath, Aspose.Words.SaveFormat.Text);
                     }
 
-                    if (File.Exists(tempRTFPath))
+                    if (File.Exists(outputPath))
                     {
-                        string[] lines = File.ReadAllLines(tempRTFPath);
+                        string[] lines = File.ReadAllLines(outputPath);
 
                         if (lines != null)
                         {
@@ -576,8 +568,8 @@ namespace Esedb.Mailbox
                         }
                     }
                     // The temporary copies of the message text are not left behind.
-                    File.Delete(tempHTMLPath);
-                    File.Delete(tempRTFPath);
+                    File.Delete(inputPath);
+                    File.Delete(outputPath);
                 }
             }
             catch
@@ -743,7 +735,7 @@ namespace Esedb.Mailbox
                         // Exactly eight hex-encoded bytes are read by BitConverter in machine byte
                         // order and shown as UTC without conversion; "0000000000000000" is
                         // 1601-01-01 00:00:00. Any other byte count gives the empty result.
-                        byte[] bytes = HexToBytes(value.ToString());
+                        byte[] bytes = HexToBytes(value);
 
                         if (bytes.Length == 8)
                         {
@@ -941,14 +933,10 @@ namespace Esedb.Mailbox
             StringBuilder builder = new StringBuilder(bytes.Length * 2);
             for (int i = 0; i < bytes.Length; i++)
             {
-                byte num2 = bytes[i];
-                builder.AppendFormat( a.ConversionHelpers.aca(), num2);
+                builder.AppendFormat( a.ConversionHelpers.aca(), bytes[i]);
             }
             return builder.ToString();
         }
-        #endregion
-
-        #endregion
     }
 
 }
