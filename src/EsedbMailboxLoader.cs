@@ -46,7 +46,6 @@ namespace Esedb.Mailbox
         private string outputDirectory;
         private string logFilePath;
 
-        #region -- SETTER GETTER --
         public int PageSize
         {
             get { return this.pageSize; }
@@ -178,8 +177,6 @@ namespace Esedb.Mailbox
             get { return this.logFilePath; }
             set { this.logFilePath = value; }
         }
-        #endregion
-
 
         /// <summary>
         /// Opens the file at DatabasePath read-only. A key that differs from ConversionHelpers.fm()
@@ -305,7 +302,7 @@ namespace Esedb.Mailbox
         /// </summary>
         private Esedb_table_info GetTableInfo(string tableName, string tableId)
         {
-            Esedb_table_info esedb_table_info = null;
+            Esedb_table_info tableInfo = null;
             try
             {
                 foreach (Esedb_table_info current in this.Tables)
@@ -319,13 +316,13 @@ namespace Esedb.Mailbox
                         {
                             if (current.table_id != null && current.table_id.ToLower() == tableId.ToLower() && current.Table_Name.Contains(tableName))
                             {
-                                esedb_table_info = current;
+                                tableInfo = current;
                                 break;
                             }
                         }
                         else if (current.Table_Name.ToLower() == tableName.ToLower())
                         {
-                            esedb_table_info = current;
+                            tableInfo = current;
                             break;
                         }
                     }
@@ -336,15 +333,15 @@ namespace Esedb.Mailbox
                 // The fallback opens the table by its exact name, read-only, only to copy its name
                 // and JET table id. The using block closes the table handle at once. The new entry
                 // is not added to Tables, so each later lookup opens the table again.
-                if (esedb_table_info == null)
+                if (tableInfo == null)
                 {
                     try
                     {
                         using (Table table = new Table(this.Session, this.DatabaseId, tableName, OpenTableGrbit.ReadOnly))
                         {
-                            esedb_table_info = new Esedb_table_info();
-                            esedb_table_info.Table_Name = table.Name;
-                            esedb_table_info.table_id = table.JetTableid.ToString();
+                            tableInfo = new Esedb_table_info();
+                            tableInfo.Table_Name = table.Name;
+                            tableInfo.table_id = table.JetTableid.ToString();
                         }
                     }
                     catch
@@ -355,7 +352,7 @@ namespace Esedb.Mailbox
             catch
             {
             }
-            return esedb_table_info;
+            return tableInfo;
         }
 
         /// <summary>
