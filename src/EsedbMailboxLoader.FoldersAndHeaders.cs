@@ -109,9 +109,9 @@ namespace Esedb.Mailbox
                                             }
                                         }
                                     }
-                                    // This same removal list runs in all three folder loaders
+                                    // This same removal list runs in all five folder loaders
                                     // before SanitizeFileName, so folder names come out alike
-                                    // whatever the server version. Keep the three lists in step.
+                                    // whatever the server version. Keep the five lists in step.
                                     string text3 = folderName.Replace(a.ConversionHelpers.xa(), a.ConversionHelpers.fi());
                                     text3 = text3.Replace(a.ConversionHelpers.gb(), a.ConversionHelpers.fi());
                                     text3 = text3.Replace(a.ConversionHelpers.gd(), a.ConversionHelpers.fi());
@@ -737,7 +737,7 @@ namespace Esedb.Mailbox
                     {
                         vsplclsapi.MailboxFolder mailboxFolder = enumerator.Current;
                         bool flag = false;
-                        // This list matches AddFolderNodes with vy added.
+                        // This list matches AddFolderNodes with vy and fi() added.
                         if (mailboxFolder.folder_name == a.ConversionHelpers.xs())
                         {
                             flag = true;
@@ -839,24 +839,24 @@ namespace Esedb.Mailbox
         /// function for extract values on MIME plain-text header content
         /// </summary>
         /// <param name="mimeContents">MIME plain-text header content</param>
-        /// <param name="emailBase64Decoded">decoded base64 email contents</param>
-        /// <param name="startIndex">To ignore everything untill this start ignore</param>
-        /// <param name="ignoreEndText">text until this string value found not need to extract value</param>
-        /// <param name="EndIndex">returnd end index of end ignore text</param>
-        /// <returns>index value for special text</returns>
-        public string ExtractBetweenAt(string mimeContents, string emailBase64Decoded, string ignoreEndText, int startIndex, out int EndIndex)
+        /// <param name="startMarker">text after which the value starts</param>
+        /// <param name="startIndex">index from which the start marker is searched</param>
+        /// <param name="endMarker">text before which the value ends</param>
+        /// <param name="endIndex">returned index of the end marker</param>
+        /// <returns>extracted text</returns>
+        public string ExtractBetweenAt(string mimeContents, string startMarker, string endMarker, int startIndex, out int endIndex)
         {
             string result = a.ConversionHelpers.fi();
-            EndIndex = 0;
+            endIndex = 0;
             if (!string.IsNullOrEmpty(mimeContents))
             {
                 try
                 {
-                    if (!string.IsNullOrEmpty(emailBase64Decoded))
+                    if (!string.IsNullOrEmpty(startMarker))
                     {
                         // The search begins at the caller's startIndex. A marker that appears only
                         // before it counts as not found.
-                        startIndex = mimeContents.IndexOf(emailBase64Decoded, startIndex);
+                        startIndex = mimeContents.IndexOf(startMarker, startIndex);
                         if (startIndex == -1)
                         {
                             return a.ConversionHelpers.fi();
@@ -866,9 +866,9 @@ namespace Esedb.Mailbox
                     // Worked example: in "To: a@b\r\n" with marker "To:" and end "\r\n", the
                     // marker is found at 0, the value starts at 3, the end is at 7, and
                     // Substring(3, 4) trimmed gives "a@b".
-                    startIndex += emailBase64Decoded.Length;
+                    startIndex += startMarker.Length;
                     int num = 0;
-                    if (string.IsNullOrEmpty(ignoreEndText))
+                    if (string.IsNullOrEmpty(endMarker))
                     {
                         num = mimeContents.Length;
                     }
@@ -876,16 +876,16 @@ namespace Esedb.Mailbox
                     {
                         // The end text is searched only from after the start marker, so an earlier
                         // occurrence of it does not cut the value short.
-                        num = mimeContents.IndexOf(ignoreEndText, startIndex);
+                        num = mimeContents.IndexOf(endMarker, startIndex);
                     }
                     if (num == -1)
                     {
                         return string.Empty;
                     }
-                    // EndIndex points at the end text itself, not past it, so a caller resuming
-                    // from EndIndex meets that text first. It stays 0 whenever nothing is
+                    // endIndex points at the end text itself, not past it, so a caller resuming
+                    // from endIndex meets that text first. It stays 0 whenever nothing is
                     // extracted.
-                    EndIndex = num;
+                    endIndex = num;
                     result = mimeContents.Substring(startIndex, num - startIndex).Trim();
                 }
                 catch
@@ -899,10 +899,10 @@ namespace Esedb.Mailbox
         /// function to extract values on MIME plain-text header content for Messages.db email
         /// </summary>
         /// <param name="mimeContents">MIME plain-text header content</param>
-        /// <param name="emailBase64Decoded">decoded base64 email contents</param>
-        /// <param name="ignoreEndText">text until this string value found not need to extract value</param>
+        /// <param name="startMarker">text after which the value starts</param>
+        /// <param name="endMarker">text before which the value ends</param>
         /// <returns>extracted text</returns>
-        public string ExtractBetween(string mimeContents, string emailBase64Decoded, string ignoreEndText)
+        public string ExtractBetween(string mimeContents, string startMarker, string endMarker)
         {
             string result = a.ConversionHelpers.fi();
             if (!string.IsNullOrEmpty(mimeContents))
@@ -910,28 +910,28 @@ namespace Esedb.Mailbox
                 try
                 {
                     int num = 0;
-                    if (!string.IsNullOrEmpty(emailBase64Decoded))
+                    if (!string.IsNullOrEmpty(startMarker))
                     {
                         // This always finds the first occurrence of the marker. Use
                         // ExtractBetweenAt to continue past an earlier match.
-                        num = mimeContents.IndexOf(emailBase64Decoded);
+                        num = mimeContents.IndexOf(startMarker);
                         if (num == -1)
                         {
                             return string.Empty;
                         }
                     }
-                    // If emailBase64Decoded is empty, num stays 0 and the value starts at the
+                    // If startMarker is empty, num stays 0 and the value starts at the
                     // beginning of the content.
-                    num += emailBase64Decoded.Length;
+                    num += startMarker.Length;
                     int num2 = 0;
-                    if (string.IsNullOrEmpty(ignoreEndText))
+                    if (string.IsNullOrEmpty(endMarker))
                     {
                         // With no end text the value runs to the end of the content.
                         num2 = mimeContents.Length;
                     }
                     else
                     {
-                        num2 = mimeContents.IndexOf(ignoreEndText, num);
+                        num2 = mimeContents.IndexOf(endMarker, num);
                     }
                     if (num2 == -1)
                     {
@@ -954,7 +954,7 @@ namespace Esedb.Mailbox
         /// </summary>
         /// <param name="emailContents">MIME plain-text header content</param>
         /// <returns>list of MIME headers</returns>
-        private System.Collections.Generic.List<vsplclsapi.MimeHeader> ParseMimeHeaders(string emailContents, string storeHeaderContent)
+        private System.Collections.Generic.List<vsplclsapi.MimeHeader> ParseMimeHeaders(string emailContents, string messageClass)
         {
             System.Collections.Generic.List<vsplclsapi.MimeHeader> list = new System.Collections.Generic.List<vsplclsapi.MimeHeader>();
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
@@ -981,10 +981,10 @@ namespace Esedb.Mailbox
             for (int i = 0; i < array.Length; i++)
             {
                 string text = array[i];
-                // storeHeaderContent must not be null, because ToLower would throw. The same test
+                // messageClass must not be null, because ToLower would throw. The same test
                 // gives the same answer on every pass, so one branch handles every piece of the
                 // split.
-                if (storeHeaderContent.ToLower().Contains(a.ConversionHelpers.wb()))
+                if (messageClass.ToLower().Contains(a.ConversionHelpers.wb()))
                 {
                     if (!text.Contains(a.ConversionHelpers.yn()))
                     {
