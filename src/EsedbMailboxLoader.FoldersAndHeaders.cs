@@ -32,29 +32,29 @@ namespace Esedb.Mailbox
                                 System.Collections.Generic.List<System.Collections.Hashtable> rows = esedb_Data_Rows.Rows;
                                 if (rows != null)
                                 {
-                                    string valByColumn = this.GetRowValue(a.ConversionHelpers.xh(), rows);
-                                    string valByColumn2 = this.GetRowValue(a.ConversionHelpers.xi(), rows);
+                                    string folderId = this.GetRowValue(a.ConversionHelpers.xh(), rows);
+                                    string parentFolderId = this.GetRowValue(a.ConversionHelpers.xi(), rows);
                                     string mailboxId = this.GetRowValue(a.ConversionHelpers.xj(), rows);
                                     string folderName = this.GetRowValue(a.ConversionHelpers.mp(), rows);
                                     string folder_class = this.GetRowValue(a.ConversionHelpers.xk(), rows);
-                                    string valByColumn3 = this.GetMailboxName(mailboxId);
+                                    string mailboxName = this.GetMailboxName(mailboxId);
                                     string tableName = a.ConversionHelpers.fi();
-                                    if (!string.IsNullOrEmpty(valByColumn3))
+                                    if (!string.IsNullOrEmpty(mailboxName))
                                     {
                                         // new char[1] is a one-element array holding '\0', so this
                                         // trims trailing NUL characters from the mailbox name.
-                                        valByColumn3 = valByColumn3.TrimEnd(new char[1]);
+                                        mailboxName = mailboxName.TrimEnd(new char[1]);
                                     }
-                                    if (valByColumn != null)
+                                    if (folderId != null)
                                     {
                                         string text = a.ConversionHelpers.fi();
                                         string text2 = a.ConversionHelpers.fi();
                                         // Only ids of at least 8 characters locate a message
                                         // table. Shorter or null ids leave tableName at its
                                         // initial value.
-                                        if (valByColumn.Length >= 8)
+                                        if (folderId.Length >= 8)
                                         {
-                                            if (valByColumn.Length >= 8)
+                                            if (folderId.Length >= 8)
                                             {
                                                 // The first 8 characters are read as hex once
                                                 // trailing '0's are dropped. For example "1A000000"
@@ -63,7 +63,7 @@ namespace Esedb.Mailbox
                                                 // text ends up empty and int.Parse is skipped. These
                                                 // characters must be hex digits; otherwise int.Parse
                                                 // throws FormatException.
-                                                text = valByColumn.Substring(0, 8);
+                                                text = folderId.Substring(0, 8);
                                                 text = text.TrimEnd(new char[]
                                                 {
                                                     '0'
@@ -78,12 +78,12 @@ namespace Esedb.Mailbox
                                                     text = int.Parse(text, System.Globalization.NumberStyles.HexNumber).ToString();
                                                 }
                                             }
-                                            if (valByColumn.Length >= 16)
+                                            if (folderId.Length >= 16)
                                             {
                                                 // Characters 8 to 15 are kept as hex text with only
                                                 // leading '0's removed, and are never converted. For
                                                 // example "0000001F" becomes "1F".
-                                                text2 = valByColumn.Substring(8, 8);
+                                                text2 = folderId.Substring(8, 8);
                                                 text2 = text2.TrimStart(new char[]
                                                 {
                                                     '0'
@@ -98,7 +98,7 @@ namespace Esedb.Mailbox
                                             // replaces the built one, so the stored name is the
                                             // one the database actually holds. When nothing is
                                             // found, tableName falls back to the fi() value.
-                                            vsplclsapi.Esedb_table_info esedb_table_info = this.GetTableInfo(tableName, valByColumn);
+                                            vsplclsapi.Esedb_table_info esedb_table_info = this.GetTableInfo(tableName, folderId);
                                             if (esedb_table_info != null)
                                             {
                                                 tableName = esedb_table_info.Table_Name;
@@ -124,11 +124,11 @@ namespace Esedb.Mailbox
                                     // Sanitizing runs last so that no invalid file-name character
                                     // is left in the stored name.
                                     text3 = this.SanitizeFileName(text3);
-                                    mailboxFolder.folder_id = valByColumn;
-                                    mailboxFolder.parent_folder_id = valByColumn2;
+                                    mailboxFolder.folder_id = folderId;
+                                    mailboxFolder.parent_folder_id = parentFolderId;
                                     mailboxFolder.folder_name = text3;
                                     mailboxFolder.mailbox_id = mailboxId;
-                                    mailboxFolder.mailbox_name = valByColumn3;
+                                    mailboxFolder.mailbox_name = mailboxName;
                                     mailboxFolder.folder_class = folder_class;
                                     // In this layout table_name is the derived message table. The
                                     // other two loaders store the mailbox id here instead.
@@ -246,12 +246,12 @@ namespace Esedb.Mailbox
                                         System.Collections.Generic.List<System.Collections.Hashtable> rows = esedb_Data_Rows.Rows;
                                         if (rows != null)
                                         {
-                                            string valByColumn = this.GetRowValue(a.ConversionHelpers.xh(), rows);
-                                            string valByColumn2 = this.GetRowValue(a.ConversionHelpers.xi(), rows);
-                                            string valByColumn3 = this.GetRowValue(a.ConversionHelpers.xj(), rows);
+                                            string folderId = this.GetRowValue(a.ConversionHelpers.xh(), rows);
+                                            string parentFolderId = this.GetRowValue(a.ConversionHelpers.xi(), rows);
+                                            string mailboxId = this.GetRowValue(a.ConversionHelpers.xj(), rows);
                                             string text = this.GetRowValue(a.ConversionHelpers.mp(), rows);
                                             string folder_class = this.GetRowValue(a.ConversionHelpers.xk(), rows);
-                                            string valByColumn4 = this.GetMailboxName(valByColumn3);
+                                            string mailboxName = this.GetMailboxName(mailboxId);
                                             text = text.Replace(a.ConversionHelpers.xa(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.gb(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.gd(), a.ConversionHelpers.fi());
@@ -262,15 +262,15 @@ namespace Esedb.Mailbox
                                             text = text.Replace(a.ConversionHelpers.xd(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.xe(), a.ConversionHelpers.fi());
                                             text = this.SanitizeFileName(text);
-                                            mailboxFolder.folder_id = valByColumn;
-                                            mailboxFolder.parent_folder_id = valByColumn2;
+                                            mailboxFolder.folder_id = folderId;
+                                            mailboxFolder.parent_folder_id = parentFolderId;
                                             mailboxFolder.folder_name = text;
-                                            mailboxFolder.mailbox_id = valByColumn3;
-                                            mailboxFolder.mailbox_name = valByColumn4;
+                                            mailboxFolder.mailbox_id = mailboxId;
+                                            mailboxFolder.mailbox_name = mailboxName;
                                             mailboxFolder.folder_class = folder_class;
                                             // table_name holds the mailbox id read from the row,
                                             // not a derived table name.
-                                            mailboxFolder.table_name = valByColumn3;
+                                            mailboxFolder.table_name = mailboxId;
                                             this.MailboxFolders.Add(mailboxFolder);
                                         }
                                     }
@@ -363,15 +363,15 @@ namespace Esedb.Mailbox
                                         System.Collections.Generic.List<System.Collections.Hashtable> rows = esedb_Data_Rows.Rows;
                                         if (rows != null)
                                         {
-                                            string valByColumn = this.GetRowValue(a.ConversionHelpers.wu(), rows);
-                                            string valByColumn2 = this.GetRowValue(a.ConversionHelpers.wv(), rows);
+                                            string folderId = this.GetRowValue(a.ConversionHelpers.wu(), rows);
+                                            string parentFolderId = this.GetRowValue(a.ConversionHelpers.wv(), rows);
                                             // The mailbox id comes from the mailbox being loaded
                                             // rather than from the row.
                                             string mailbox_id = mailbox.mailbox_id;
                                             string text = this.GetRowValue(a.ConversionHelpers.wx(), rows);
                                             string folder_class = this.GetRowValue(a.ConversionHelpers.wy(), rows);
                                             string message_count = this.GetRowValue(a.ConversionHelpers.wz(), rows);
-                                            string valByColumn3 = this.GetMailboxName(mailbox_id);
+                                            string mailboxName = this.GetMailboxName(mailbox_id);
                                             text = text.Replace(a.ConversionHelpers.xa(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.gb(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.gd(), a.ConversionHelpers.fi());
@@ -382,11 +382,11 @@ namespace Esedb.Mailbox
                                             text = text.Replace(a.ConversionHelpers.xd(), a.ConversionHelpers.fi());
                                             text = text.Replace(a.ConversionHelpers.xe(), a.ConversionHelpers.fi());
                                             text = this.SanitizeFileName(text);
-                                            mailboxFolder.folder_id = valByColumn;
-                                            mailboxFolder.parent_folder_id = valByColumn2;
+                                            mailboxFolder.folder_id = folderId;
+                                            mailboxFolder.parent_folder_id = parentFolderId;
                                             mailboxFolder.folder_name = text;
                                             mailboxFolder.mailbox_id = mailbox_id;
-                                            mailboxFolder.mailbox_name = valByColumn3;
+                                            mailboxFolder.mailbox_name = mailboxName;
                                             mailboxFolder.folder_class = folder_class;
                                             mailboxFolder.message_count = message_count;
                                             // table_name is the mailbox id in this layout.
@@ -482,8 +482,7 @@ namespace Esedb.Mailbox
                                     // The raw name is stored first and then cleaned, so the
                                     // cleaned name set below is the one the mailbox keeps.
                                     mailbox.mailbox_name = (mailbox_name = this.GetRowValue(a.ConversionHelpers.mp(), rows));
-                                    string valByColumn = this.GetRowValue(a.ConversionHelpers.xj(), rows);
-                                    mailbox.mailbox_id = valByColumn;
+                                    mailbox.mailbox_id = this.GetRowValue(a.ConversionHelpers.xj(), rows);
                                     // Here xb is replaced with xl before xq is removed, while the
                                     // newer layout removes xq first. Where the markers overlap,
                                     // changing either order changes the resulting names.
@@ -559,9 +558,9 @@ namespace Esedb.Mailbox
                                 {
                                     string mailbox_name;
                                     mailbox.mailbox_name = (mailbox_name = this.GetRowValue(a.ConversionHelpers.wx(), rows));
-                                    string valByColumn = this.GetRowValue(a.ConversionHelpers.xr(), rows);
+                                    string mailboxId = this.GetRowValue(a.ConversionHelpers.xr(), rows);
                                     string message_count = this.GetRowValue(a.ConversionHelpers.wz(), rows);
-                                    mailbox.mailbox_id = valByColumn;
+                                    mailbox.mailbox_id = mailboxId;
                                     mailbox_name = mailbox_name.Replace(a.ConversionHelpers.kk(), a.ConversionHelpers.fi());
                                     mailbox_name = mailbox_name.Replace(a.ConversionHelpers.xc(), a.ConversionHelpers.fi());
                                     mailbox_name = mailbox_name.Replace(a.ConversionHelpers.xq(), a.ConversionHelpers.fi());
