@@ -135,8 +135,7 @@ namespace Esedb.Mailbox
             for (int i = end - 2; i >= start; i--)
             {
                 value <<= 8;
-                long next = data[i] & 0xFFL;
-                value |= next;
+                value |= data[i] & 0xFFL;
             }
             return value;
         }
