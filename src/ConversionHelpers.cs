@@ -30,7 +30,7 @@ namespace a
         public static string abx() { return "abx"; }
         public static string aby() { return "aby"; }
         public static string abz() { return "abz"; }
-        public static string aca() { return "{0:X2}"; } // AppendFormat(aca(), bytes[i]) in BytesToHex, read back as hex in HexToUtf8(BytesToHex(bytes)): EsedbMailboxLoader.TableRows.cs
+        public static string aca() { return "{0:X2}"; } // AppendFormat(aca(), bytes[i]) in BytesToHex (EsedbMailboxLoader.TablesAndTextHelpers.cs), read back as hex in HexToUtf8(BytesToHex(bytes)): EsedbMailboxLoader.TableRows.cs
         // The [MS-OXRTFCP] preset dictionary (207 ASCII bytes), loaded by MailboxDecoder.cs.
         public static string acb() { return @"{\rtf1\ansi\mac\deff0\deftab720{\fonttbl;}{\f0\fnil \froman \fswiss \fmodern \fscript \fdecor MS Sans SerifSymbolArialTimes New RomanCourier{\colortbl\red0\green0\blue0" + "\r\n" + @"\par \pard\plain\f0\fs20\b\i\u\tab\tx"; }
         public static string fi() { return ""; } // result = fi(), then IsNullOrEmpty(result): EsedbMailboxLoader.TablesAndTextHelpers.cs
